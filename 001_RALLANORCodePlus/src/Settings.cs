@@ -1,0 +1,587 @@
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using RALLANOR.CodePlus.WebServices;
+using System.Data.SqlClient;
+namespace RALLANOR.CodePlus
+{
+	public class Settings:System.Windows.Forms.Form
+	{
+		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.TextBox txtIP;
+		private System.Windows.Forms.Button btnDefaultIP;
+		private System.Windows.Forms.GroupBox gpbProxySettings;
+		private System.Windows.Forms.CheckBox chkEnableProxy;
+		private System.Windows.Forms.RadioButton rdoProxySameAsIE;
+		private System.Windows.Forms.RadioButton rdoProxyUseCustom;
+		private System.Windows.Forms.TextBox txtProxyIP;
+		private System.Windows.Forms.Label lblPort;
+		private System.Windows.Forms.TextBox txtProxyPort;
+		private System.Windows.Forms.Button btnTest;
+		private System.Windows.Forms.Button btnClose;
+		private System.Windows.Forms.GroupBox gpbServicesSettings;
+		private System.Windows.Forms.Button btnSetProxy;
+		public Default frmMain;
+		private System.Windows.Forms.Label lblCproxyAddr;
+		private System.Windows.Forms.GroupBox gbpMsSqlServerSettings;
+		private System.Windows.Forms.RadioButton rdoSqlLocal;
+		private System.Windows.Forms.RadioButton rdoDBCustom;
+		private System.Windows.Forms.Label lblSQLAddr;
+		private System.Windows.Forms.TextBox txtDBUser;
+		private System.Windows.Forms.TextBox txtDBIP;
+		private System.Windows.Forms.TextBox txtDBPWD;
+		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.Button btnTestDbConnect;
+		/// <summary>
+		/// 必需的设计器变量。
+		/// </summary>
+		private System.ComponentModel.Container components = null;
+		public Settings()
+		{
+			//
+			// Windows 窗体设计器支持所必需的
+			//
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// 清理所有正在使用的资源。
+		/// </summary>
+		protected override void Dispose( bool disposing )
+		{
+			if(disposing)
+			{
+				if (components != null) 
+				{
+					components.Dispose();
+				}
+			}
+			base.Dispose( disposing );
+		}
+
+		#region Windows 窗体设计器生成的代码
+		/// <summary>
+		/// 设计器支持所需的方法 - 不要使用代码编辑器修改
+		/// 此方法的内容。
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.gpbServicesSettings = new System.Windows.Forms.GroupBox();
+			this.btnDefaultIP = new System.Windows.Forms.Button();
+			this.txtIP = new System.Windows.Forms.TextBox();
+			this.label1 = new System.Windows.Forms.Label();
+			this.gpbProxySettings = new System.Windows.Forms.GroupBox();
+			this.lblCproxyAddr = new System.Windows.Forms.Label();
+			this.btnTest = new System.Windows.Forms.Button();
+			this.txtProxyPort = new System.Windows.Forms.TextBox();
+			this.lblPort = new System.Windows.Forms.Label();
+			this.txtProxyIP = new System.Windows.Forms.TextBox();
+			this.rdoProxyUseCustom = new System.Windows.Forms.RadioButton();
+			this.rdoProxySameAsIE = new System.Windows.Forms.RadioButton();
+			this.chkEnableProxy = new System.Windows.Forms.CheckBox();
+			this.btnSetProxy = new System.Windows.Forms.Button();
+			this.btnClose = new System.Windows.Forms.Button();
+			this.gbpMsSqlServerSettings = new System.Windows.Forms.GroupBox();
+			this.btnTestDbConnect = new System.Windows.Forms.Button();
+			this.txtDBUser = new System.Windows.Forms.TextBox();
+			this.lblSQLAddr = new System.Windows.Forms.Label();
+			this.rdoDBCustom = new System.Windows.Forms.RadioButton();
+			this.rdoSqlLocal = new System.Windows.Forms.RadioButton();
+			this.txtDBIP = new System.Windows.Forms.TextBox();
+			this.txtDBPWD = new System.Windows.Forms.TextBox();
+			this.label2 = new System.Windows.Forms.Label();
+			this.gpbServicesSettings.SuspendLayout();
+			this.gpbProxySettings.SuspendLayout();
+			this.gbpMsSqlServerSettings.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// gpbServicesSettings
+			// 
+			this.gpbServicesSettings.Controls.AddRange(new System.Windows.Forms.Control[] {
+																							  this.btnDefaultIP,
+																							  this.txtIP,
+																							  this.label1});
+			this.gpbServicesSettings.Location = new System.Drawing.Point(8, 8);
+			this.gpbServicesSettings.Name = "gpbServicesSettings";
+			this.gpbServicesSettings.Size = new System.Drawing.Size(488, 64);
+			this.gpbServicesSettings.TabIndex = 0;
+			this.gpbServicesSettings.TabStop = false;
+			this.gpbServicesSettings.Text = "CodePlus.Net服务器地址设置";
+			// 
+			// btnDefaultIP
+			// 
+			this.btnDefaultIP.Location = new System.Drawing.Point(368, 24);
+			this.btnDefaultIP.Name = "btnDefaultIP";
+			this.btnDefaultIP.Size = new System.Drawing.Size(72, 23);
+			this.btnDefaultIP.TabIndex = 3;
+			this.btnDefaultIP.Text = "默认值";
+			this.btnDefaultIP.Click += new System.EventHandler(this.btnDefaultIP_Click);
+			// 
+			// txtIP
+			// 
+			this.txtIP.Location = new System.Drawing.Point(144, 24);
+			this.txtIP.Name = "txtIP";
+			this.txtIP.Size = new System.Drawing.Size(208, 21);
+			this.txtIP.TabIndex = 1;
+			this.txtIP.Text = "";
+			// 
+			// label1
+			// 
+			this.label1.Location = new System.Drawing.Point(32, 29);
+			this.label1.Name = "label1";
+			this.label1.Size = new System.Drawing.Size(112, 16);
+			this.label1.TabIndex = 0;
+			this.label1.Text = "服务器(IP或DNS)：";
+			// 
+			// gpbProxySettings
+			// 
+			this.gpbProxySettings.Controls.AddRange(new System.Windows.Forms.Control[] {
+																														this.lblCproxyAddr,
+																														this.btnTest,
+																														this.txtProxyPort,
+																														this.lblPort,
+																														this.txtProxyIP,
+																														this.rdoProxyUseCustom,
+																														this.rdoProxySameAsIE,
+																														this.chkEnableProxy});
+			this.gpbProxySettings.Location = new System.Drawing.Point(8, 192);
+			this.gpbProxySettings.Name = "gpbProxySettings";
+			this.gpbProxySettings.Size = new System.Drawing.Size(488, 136);
+			this.gpbProxySettings.TabIndex = 1;
+			this.gpbProxySettings.TabStop = false;
+			this.gpbProxySettings.Text = "代理服务器设置";
+			// 
+			// lblCproxyAddr
+			// 
+			this.lblCproxyAddr.Location = new System.Drawing.Point(96, 104);
+			this.lblCproxyAddr.Name = "lblCproxyAddr";
+			this.lblCproxyAddr.Size = new System.Drawing.Size(48, 16);
+			this.lblCproxyAddr.TabIndex = 8;
+			this.lblCproxyAddr.Text = "地址：";
+			// 
+			// btnTest
+			// 
+			this.btnTest.Location = new System.Drawing.Point(368, 96);
+			this.btnTest.Name = "btnTest";
+			this.btnTest.Size = new System.Drawing.Size(72, 23);
+			this.btnTest.TabIndex = 6;
+			this.btnTest.Text = "测试";
+			this.btnTest.Click += new System.EventHandler(this.btnTest_Click);
+			// 
+			// txtProxyPort
+			// 
+			this.txtProxyPort.Location = new System.Drawing.Point(312, 96);
+			this.txtProxyPort.Name = "txtProxyPort";
+			this.txtProxyPort.Size = new System.Drawing.Size(40, 21);
+			this.txtProxyPort.TabIndex = 5;
+			this.txtProxyPort.Text = "";
+			// 
+			// lblPort
+			// 
+			this.lblPort.Location = new System.Drawing.Point(272, 104);
+			this.lblPort.Name = "lblPort";
+			this.lblPort.Size = new System.Drawing.Size(48, 16);
+			this.lblPort.TabIndex = 4;
+			this.lblPort.Text = "端口：";
+			// 
+			// txtProxyIP
+			// 
+			this.txtProxyIP.Location = new System.Drawing.Point(144, 96);
+			this.txtProxyIP.Name = "txtProxyIP";
+			this.txtProxyIP.Size = new System.Drawing.Size(120, 21);
+			this.txtProxyIP.TabIndex = 3;
+			this.txtProxyIP.Text = "";
+			// 
+			// rdoProxyUseCustom
+			// 
+			this.rdoProxyUseCustom.Location = new System.Drawing.Point(32, 40);
+			this.rdoProxyUseCustom.Name = "rdoProxyUseCustom";
+			this.rdoProxyUseCustom.Size = new System.Drawing.Size(232, 24);
+			this.rdoProxyUseCustom.TabIndex = 2;
+			this.rdoProxyUseCustom.Text = "我希望CodePlus采用定制的Proxy设置";
+			this.rdoProxyUseCustom.CheckedChanged += new System.EventHandler(this.rdoProxyUseCustom_CheckedChanged);
+			// 
+			// rdoProxySameAsIE
+			// 
+			this.rdoProxySameAsIE.Checked = true;
+			this.rdoProxySameAsIE.Location = new System.Drawing.Point(32, 16);
+			this.rdoProxySameAsIE.Name = "rdoProxySameAsIE";
+			this.rdoProxySameAsIE.Size = new System.Drawing.Size(288, 24);
+			this.rdoProxySameAsIE.TabIndex = 1;
+			this.rdoProxySameAsIE.TabStop = true;
+			this.rdoProxySameAsIE.Text = "我希望CodePlus采用Internet选项里的Http设置";
+			this.rdoProxySameAsIE.CheckedChanged += new System.EventHandler(this.rdoProxySameAsIE_CheckedChanged);
+			// 
+			// chkEnableProxy
+			// 
+			this.chkEnableProxy.Location = new System.Drawing.Point(32, 64);
+			this.chkEnableProxy.Name = "chkEnableProxy";
+			this.chkEnableProxy.Size = new System.Drawing.Size(448, 24);
+			this.chkEnableProxy.TabIndex = 0;
+			this.chkEnableProxy.Text = "为连接CodePlus.Net服务使用代理服务器(建议非教育网用户采用教育网代理)";
+			// 
+			// btnSetProxy
+			// 
+			this.btnSetProxy.Location = new System.Drawing.Point(344, 336);
+			this.btnSetProxy.Name = "btnSetProxy";
+			this.btnSetProxy.Size = new System.Drawing.Size(72, 23);
+			this.btnSetProxy.TabIndex = 7;
+			this.btnSetProxy.Text = "确定";
+			this.btnSetProxy.Click += new System.EventHandler(this.btnSetProxy_Click);
+			// 
+			// btnClose
+			// 
+			this.btnClose.Location = new System.Drawing.Point(424, 336);
+			this.btnClose.Name = "btnClose";
+			this.btnClose.Size = new System.Drawing.Size(72, 23);
+			this.btnClose.TabIndex = 2;
+			this.btnClose.Text = "退出(&C)";
+			this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
+			// 
+			// gbpMsSqlServerSettings
+			// 
+			this.gbpMsSqlServerSettings.Controls.AddRange(new System.Windows.Forms.Control[] {
+																								 this.btnTestDbConnect,
+																								 this.txtDBUser,
+																								 this.lblSQLAddr,
+																								 this.rdoDBCustom,
+																								 this.rdoSqlLocal,
+																								 this.txtDBIP,
+																								 this.txtDBPWD,
+																								 this.label2});
+			this.gbpMsSqlServerSettings.Location = new System.Drawing.Point(8, 80);
+			this.gbpMsSqlServerSettings.Name = "gbpMsSqlServerSettings";
+			this.gbpMsSqlServerSettings.Size = new System.Drawing.Size(488, 104);
+			this.gbpMsSqlServerSettings.TabIndex = 8;
+			this.gbpMsSqlServerSettings.TabStop = false;
+			this.gbpMsSqlServerSettings.Text = "MSSQL SERVER 地址设置";
+			// 
+			// btnTestDbConnect
+			// 
+			this.btnTestDbConnect.Location = new System.Drawing.Point(368, 64);
+			this.btnTestDbConnect.Name = "btnTestDbConnect";
+			this.btnTestDbConnect.Size = new System.Drawing.Size(72, 23);
+			this.btnTestDbConnect.TabIndex = 5;
+			this.btnTestDbConnect.Text = "连接";
+			this.btnTestDbConnect.Click += new System.EventHandler(this.btnTestDbConnect_Click);
+			// 
+			// txtDBUser
+			// 
+			this.txtDBUser.Location = new System.Drawing.Point(125, 67);
+			this.txtDBUser.Name = "txtDBUser";
+			this.txtDBUser.TabIndex = 3;
+			this.txtDBUser.Text = "";
+			// 
+			// lblSQLAddr
+			// 
+			this.lblSQLAddr.Location = new System.Drawing.Point(80, 72);
+			this.lblSQLAddr.Name = "lblSQLAddr";
+			this.lblSQLAddr.Size = new System.Drawing.Size(48, 16);
+			this.lblSQLAddr.TabIndex = 2;
+			this.lblSQLAddr.Text = "帐户：";
+			// 
+			// rdoDBCustom
+			// 
+			this.rdoDBCustom.Location = new System.Drawing.Point(32, 40);
+			this.rdoDBCustom.Name = "rdoDBCustom";
+			this.rdoDBCustom.Size = new System.Drawing.Size(152, 24);
+			this.rdoDBCustom.TabIndex = 1;
+			this.rdoDBCustom.Text = "自定义SQLServer地址：";
+			this.rdoDBCustom.CheckedChanged += new System.EventHandler(this.rdoDBCustom_CheckedChanged);
+			// 
+			// rdoSqlLocal
+			// 
+			this.rdoSqlLocal.Checked = true;
+			this.rdoSqlLocal.Location = new System.Drawing.Point(32, 16);
+			this.rdoSqlLocal.Name = "rdoSqlLocal";
+			this.rdoSqlLocal.Size = new System.Drawing.Size(328, 24);
+			this.rdoSqlLocal.TabIndex = 0;
+			this.rdoSqlLocal.TabStop = true;
+			this.rdoSqlLocal.Text = "本地SQLServer，采用系统帐户连接(默认)";
+			this.rdoSqlLocal.CheckedChanged += new System.EventHandler(this.rdoSqlLocal_CheckedChanged);
+			// 
+			// txtDBIP
+			// 
+			this.txtDBIP.Location = new System.Drawing.Point(184, 40);
+			this.txtDBIP.Name = "txtDBIP";
+			this.txtDBIP.Size = new System.Drawing.Size(168, 21);
+			this.txtDBIP.TabIndex = 2;
+			this.txtDBIP.Text = "";
+			// 
+			// txtDBPWD
+			// 
+			this.txtDBPWD.Location = new System.Drawing.Point(264, 68);
+			this.txtDBPWD.Name = "txtDBPWD";
+			this.txtDBPWD.PasswordChar = '*';
+			this.txtDBPWD.Size = new System.Drawing.Size(88, 21);
+			this.txtDBPWD.TabIndex = 4;
+			this.txtDBPWD.Text = "";
+			// 
+			// label2
+			// 
+			this.label2.Location = new System.Drawing.Point(224, 72);
+			this.label2.Name = "label2";
+			this.label2.Size = new System.Drawing.Size(48, 16);
+			this.label2.TabIndex = 2;
+			this.label2.Text = "密码：";
+			// 
+			// Settings
+			// 
+			this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
+			this.ClientSize = new System.Drawing.Size(506, 367);
+			this.Controls.AddRange(new System.Windows.Forms.Control[] {
+																		  this.gbpMsSqlServerSettings,
+																		  this.btnClose,
+																		  this.gpbProxySettings,
+																		  this.gpbServicesSettings,
+																		  this.btnSetProxy});
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "Settings";
+			this.Text = "设置";
+			this.Load += new System.EventHandler(this.Settings_Load);
+			this.gpbServicesSettings.ResumeLayout(false);
+			this.gpbProxySettings.ResumeLayout(false);
+			this.gbpMsSqlServerSettings.ResumeLayout(false);
+			this.ResumeLayout(false);
+
+		}
+		#endregion
+		private void init()
+		{
+			string strServicesUri = "www.service-host.example";
+			string strProxy = string.Empty;
+			int intProxyPort = 0;
+			string strRemoteSQLServerUri = string.Empty;
+			string strRemoteSQLServerUser = string.Empty;
+			string strRemoteSQLServerPWD = string.Empty;
+			bool 
+				blnEnableCustomProxy = false,
+				blnSameAsInternetSettings = true,
+				blnLinkLocalSQLServer = true;
+			if(System.IO.File.Exists(Application.StartupPath+"\\CodePlus.exe.config"))
+			{
+				
+				try
+				{
+					strServicesUri =GlobalSetting.AppConfigGet("InternetServicesUri") ;
+					
+					strProxy = GlobalSetting.AppConfigGet("Proxy");
+					string strProxyPort = GlobalSetting.AppConfigGet("ProxyPort");
+				
+					intProxyPort =strProxyPort==string.Empty?0:Convert.ToInt32(strProxyPort);
+
+					blnEnableCustomProxy =GlobalSetting.AppConfigGet("EnableCustomProxy")=="true"?true:false;
+					blnSameAsInternetSettings =  GlobalSetting.AppConfigGet("SameAsInternetSettings")=="true"?true:false;
+					blnLinkLocalSQLServer =GlobalSetting.AppConfigGet("LinkLocalSQLServer")=="true"?true:false;
+					strRemoteSQLServerUri = GlobalSetting.AppConfigGet("RemoteSQLServerUri");
+					strRemoteSQLServerUser = GlobalSetting.AppConfigGet("RemoteSQLServerUser");
+					strRemoteSQLServerPWD =GlobalSetting.AppConfigGet("RemoteSQLServerPWD");
+				}
+				catch(Exception e)
+				{
+				MessageBox.Show(e.ToString());
+				}
+			
+			}
+			else
+			{
+				
+				System.Windows.Forms.MessageBox.Show("create a new config_file");
+				GlobalSetting.CreateAppConfigFile();
+				
+			
+			}
+			this.txtIP.Text = strServicesUri;
+
+		
+			this.txtProxyIP.Text = strProxy;
+			if(intProxyPort !=0)
+				this.txtProxyPort.Text = intProxyPort.ToString();
+			this.rdoProxySameAsIE.Checked= blnSameAsInternetSettings;
+			this.rdoProxyUseCustom.Checked = !blnSameAsInternetSettings;
+			this.EnableProxyInput(!blnSameAsInternetSettings);
+			if(blnEnableCustomProxy)
+				this.chkEnableProxy.Checked =true ;
+			else
+				this.chkEnableProxy.Checked = false;
+			if(blnLinkLocalSQLServer)
+			{
+				this.rdoDBCustom.Checked = false;
+				this.rdoSqlLocal.Checked = true;
+				this.EnableDBServerInput(false);
+			}
+			else
+			{
+				this.txtDBIP.Text = strRemoteSQLServerUri;
+				this.txtDBUser.Text =GlobalSetting.DESDecrypt(	strRemoteSQLServerUser,GlobalSetting.MD5(strRemoteSQLServerUri).Substring(0,8));
+				this.txtDBPWD.Text = GlobalSetting.DESDecrypt( strRemoteSQLServerPWD,GlobalSetting.MD5(strRemoteSQLServerUri).Substring(0,8));
+				this.rdoDBCustom.Checked = true;
+				this.rdoSqlLocal.Checked = false;
+				this.EnableDBServerInput(true);
+			}
+			
+			
+		}
+		private void EnableDBServerInput(bool yes)
+		{
+			this.txtDBIP.Enabled= yes;
+			this.txtDBPWD.Enabled= yes;
+			this.txtDBUser.Enabled=yes;
+			this.btnTestDbConnect.Enabled= yes;
+			
+
+		}
+		private void EnableProxyInput(bool yes)
+		{
+			this.txtProxyIP.Enabled = yes;
+			this.txtProxyPort.Enabled=yes;
+			this.btnTest.Enabled= yes;
+			this.chkEnableProxy.Enabled=yes;
+		}
+
+		private void Settings_Load(object sender, System.EventArgs e)
+		{
+			this.init();
+		}
+
+		private void btnDefaultIP_Click(object sender, System.EventArgs e)
+		{
+			this.txtIP.Text="www.service-host.example";
+			GlobalSetting.AppConfigSet("InternetServicesUri","www.service-host.example");
+		}
+
+		private void btnSetProxy_Click(object sender, System.EventArgs e)
+		{
+			//保存在配置文件里
+
+			GlobalSetting.AppConfigSet("InternetServicesUri",this.txtIP.Text);
+			GlobalSetting.AppConfigSet("Proxy",this.txtProxyIP.Text);
+			GlobalSetting.AppConfigSet("ProxyPort",this.txtProxyPort.Text);
+			GlobalSetting.AppConfigSet("SameAsInternetSettings",this.rdoProxySameAsIE.Checked?"true":"false");
+			GlobalSetting.AppConfigSet("EnableCustomProxy",this.chkEnableProxy.Checked?"true":"false");
+			
+			GlobalSetting.AppConfigSet("LinkLocalSQLServer",this.rdoSqlLocal.Checked?"true":"false");
+			GlobalSetting.AppConfigSet("RemoteSQLServerUri" , this.txtDBIP.Text);
+			GlobalSetting.AppConfigSet("RemoteSQLServerUser" , GlobalSetting.DESEncrypt(	this.txtDBUser.Text,GlobalSetting.MD5(this.txtDBIP.Text).Substring(0,8)));
+			GlobalSetting.AppConfigSet("RemoteSQLServerPWD" ,GlobalSetting.DESEncrypt( this.txtDBPWD.Text,GlobalSetting.MD5(this.txtDBIP.Text).Substring(0,8)));
+			this.Close();
+			
+		}
+
+		private void btnClose_Click(object sender, System.EventArgs e)
+		{
+			this.Close();
+		}
+
+		private void btnTest_Click(object sender, System.EventArgs e)
+		{	int intProxyPort =-1;
+		
+			if(this.txtProxyIP.Text.Length>6)
+			{
+
+				try
+				{
+					intProxyPort=Convert.ToInt32(this.txtProxyPort.Text);
+				}
+				catch
+				{
+					MessageBox.Show("端口必须是数字","错误",MessageBoxButtons.OK,MessageBoxIcon.Error);
+				}
+				if(intProxyPort>0)
+				{
+							this.frmMain.SetStatusBarInfo("开始验证代理...");
+							
+							
+							System.Threading.ThreadStart ts = new System.Threading.ThreadStart(this.TestProxy);
+							System.Threading.Thread t = new System.Threading.Thread(ts);
+							t.Start();
+				}
+							
+			}
+			else
+				MessageBox.Show("代理地址不正常！","错误",MessageBoxButtons.OK,MessageBoxIcon.Error);
+
+
+			
+		}
+		private void TestProxy()
+		{
+			try
+			{
+				
+				this.frmMain.SetStatusBarInfo("尝试连接CodePlus.Net...");
+				CodePlusOnNet test = new CodePlusOnNet();
+				test.Proxy  = new System.Net.WebProxy(this.txtProxyIP.Text , int.Parse(this.txtProxyPort.Text));
+				string v = test.GetLastVersion();
+				this.frmMain.SetStatusBarInfo("连接CodePlus.Net成功...");
+				if(v!=null)
+					MessageBox.Show("该代理能成功连接CodePlus.Net服务！","成功",MessageBoxButtons.OK,MessageBoxIcon.Information);
+				else
+				MessageBox.Show("该代理不能连接CodePlus.Net服务！\n或连接超时！","失败",MessageBoxButtons.OK,MessageBoxIcon.Error);
+			}
+			catch
+			{
+				MessageBox.Show("该代理不能连接CodePlus.Net服务！\n或连接超时！","失败",MessageBoxButtons.OK,MessageBoxIcon.Error);
+			}
+			this.frmMain.SetStatusBarInfo("完毕!");
+		}
+
+		private void rdoProxySameAsIE_CheckedChanged(object sender, System.EventArgs e)
+		{
+			this.EnableProxyInput(false);
+		}
+
+		private void rdoProxyUseCustom_CheckedChanged(object sender, System.EventArgs e)
+		{
+			this.EnableProxyInput(true);
+		}
+
+		private void rdoSqlLocal_CheckedChanged(object sender, System.EventArgs e)
+		{
+			this.EnableDBServerInput(false);
+			this.btnSetProxy.Enabled=true;
+		}
+
+		private void rdoDBCustom_CheckedChanged(object sender, System.EventArgs e)
+		{
+			this.EnableDBServerInput(true);
+			this.btnSetProxy.Enabled=false;
+		}
+
+		private void btnTestDbConnect_Click(object sender, System.EventArgs e)
+		{
+			if(DbConnectOK())
+			{
+				this.EnableDBServerInput(false);
+				this.btnSetProxy.Enabled=true;
+				MessageBox.Show("连接成功！");
+			}
+		}
+		private bool DbConnectOK()
+		{
+			bool boolResult=true;
+			SqlConnection conn= null;
+			try
+			{
+			SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+			builder.DataSource = this.txtDBIP.Text;
+			builder.UserID = this.txtDBUser.Text;
+			builder.Password = this.txtDBPWD.Text;
+			builder.InitialCatalog = "master";
+			conn  = new SqlConnection(builder.ConnectionString);
+			conn.Open();
+			conn.Close();
+			conn.Dispose();
+			}
+			catch(Exception e)
+			{
+				boolResult = false;
+				MessageBox.Show("不能正常连接数据库，返回如下错误信息：\n"+e.ToString());
+			}
+			return boolResult;
+		}
+	}
+}
