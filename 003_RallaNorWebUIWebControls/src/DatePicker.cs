@@ -8,32 +8,6 @@ using System.Resources;
 
 namespace RallaNor.Web.UI.WebControls
 {
-    /// <summary>
-    /// 日期控件使用的语言
-    /// </summary>
-    public enum DateLanguage
-    {
-        Chinese = 0, 
-        English = 1
-    }
-}
-
-namespace RallaNor.Web.UI.WebControls
-{
-	/// <summary>
-	/// 日期编辑类型
-	/// </summary>
-	public enum ShowFormatEnum
-	{
-		/*无限制*/
-		NoLimit=0,
-		/*设置几日后有效*/
-		AfterDays=1,
-		/*今日后有效*/
-		AfterToday=2,
-		/*设置有效日期*/
-		Range=3
-	};
 	/// <summary>
 	/// 日期选择控件
 	/// </summary>

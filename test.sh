@@ -1,0 +1,16 @@
+#!/bin/bash
+# Builds every part and runs the tests under Mono (an X display is needed for Windows Forms).
+set -e
+cd "$(dirname "$0")"
+if [ -z "$DISPLAY" ]; then
+	exec xvfb-run -a "$0" "$@"
+fi
+dotnet build CodePlus.slnx -nologo -v q
+export MONO_IOMAP=all
+cd tests/CodePlus.Tests/bin/Debug/net48
+set +e
+mono CodePlus.Tests.exe | tee /tmp/codeplus-tests.log
+rc=${PIPESTATUS[0]}
+sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2 \3/p' /tmp/codeplus-tests.log |
+	awk '{ print $1 - $2 - $3 " passed, " $2 + $3 " failed" }'
+exit $rc
