@@ -608,6 +608,14 @@ namespace RALLANOR.CodePlus
 		{
 			this.tbName = string.Empty;
 			this.clbColumns.DataSource = null;
+			this.RefreshLists(dbName);
+		}
+
+		/// <summary>
+		/// 刷新数据库的表、视图和存储过程列表
+		/// </summary>
+		internal void RefreshLists(string dbName)
+		{
 			try
 			{
 				this.FillList(this.lstTables,dbManage.GetTableList(dbName));
@@ -775,6 +783,8 @@ namespace RALLANOR.CodePlus
 		{
 			MultiThreadAction action = (MultiThreadAction)state;
 			action.ReturnValue = dbManage.RunSQL((string)action.Args[0],(string)action.Args[1]);
+			if(action.ReturnValue && this.IsHandleCreated)
+				this.BeginInvoke(new SetStatusBarInfoHandler(this.RefreshLists),new object[]{action.Args[1]});
 			this.SetStatusBarInfo(action.ReturnValue?"SQL执行成功!":"SQL执行失败!");
 		}
 

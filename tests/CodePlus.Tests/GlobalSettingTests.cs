@@ -5,6 +5,7 @@ using Xunit;
 
 namespace CodePlus.Tests
 {
+    [Collection("CodePlus.exe.config")]
     public class GlobalSettingTests
     {
         [Fact]
