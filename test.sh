@@ -9,7 +9,8 @@ dotnet build CodePlus.slnx -nologo -v q
 # The SQL Server stand-in on 127.0.0.1,14330 with the sample databases, fresh for each run.
 SQLDATA=$(mktemp -d)
 dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll --port 14330 --data "$SQLDATA" \
-	--user sa --password 'CodePlus#2004' --script shop=stubs/SqlServer/shop.sql &
+	--user sa --password 'CodePlus#2004' --script shop=stubs/SqlServer/shop.sql \
+	--script GuestBook=004_RallaNorCodePlusWebDAL/sql/GuestBook.sql &
 SQLPID=$!
 trap 'kill $SQLPID; rm -rf "$SQLDATA"' EXIT
 for i in $(seq 50); do (echo > /dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 0.2; done

@@ -69,7 +69,7 @@ namespace RallaNor.CodePlus.Web.BLL
 
 		public bool DeleteType(int id)
 		{
-			RallaNor.CodePlus.Web.DAL.GuestBook bll=new RallaNor.CodePlus.Web.DAL.GuestBook();
+			RallaNor.CodePlus.Web.DAL.GuestBookType bll=new RallaNor.CodePlus.Web.DAL.GuestBookType();
 			return bll.Delete(id);
 		}
 
