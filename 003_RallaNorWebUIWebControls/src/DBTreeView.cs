@@ -124,8 +124,8 @@ namespace RallaNor.Web.UI.WebControls
 		{
 			get{return nodeUrlPath;}
 			// Whichever of UrlPath and UrlPathMember is set last decides where node urls come
-			// from.
-			set{nodeUrlPath=value;useUrlDBPath=false;}
+			// from; either one turns on ShowNodeUrl.
+			set{nodeUrlPath=value;useUrlDBPath=false;ShowNodeUrl=true;}
 		}
 
 		/// <summary>
