@@ -26,7 +26,7 @@
 	}
 </script>
 <html>
-<head><title>RallaNor.Web.UI.WebControls 示例</title></head>
+<head><meta http-equiv="Content-Type" content="text/html; charset=utf-8" /><title>RallaNor.Web.UI.WebControls 示例</title></head>
 <body>
 <form id="form1" runat="server">
 	<p>范围 2004-01-01 至 2004-12-31：<rn:DatePicker id="dpRange" runat="server" Language="English" ShowFormat="Range"
