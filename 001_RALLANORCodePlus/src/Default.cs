@@ -145,10 +145,10 @@ namespace RALLANOR.CodePlus
 			// 
 			// mnuFile
 			// 
-			this.mnuFile.Index = 0;
 			this.mnuFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						this.mnuConnect,
 																						this.mnuExit});
+			this.mnuFile.Index = 0;
 			this.mnuFile.Text = "文件(&F)";
 			// 
 			// mnuConnect
@@ -165,9 +165,9 @@ namespace RALLANOR.CodePlus
 			// 
 			// mnuTools
 			// 
-			this.mnuTools.Index = 1;
 			this.mnuTools.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						this.mnuSettings});
+			this.mnuTools.Index = 1;
 			this.mnuTools.Text = "工具(&T)";
 			// 
 			// mnuSettings
@@ -178,9 +178,9 @@ namespace RALLANOR.CodePlus
 			// 
 			// mnuHelp
 			// 
-			this.mnuHelp.Index = 2;
 			this.mnuHelp.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						this.mnuAbout});
+			this.mnuHelp.Index = 2;
 			this.mnuHelp.Text = "帮助(&H)";
 			// 
 			// mnuAbout
@@ -191,85 +191,85 @@ namespace RALLANOR.CodePlus
 			// 
 			// lblDatabase
 			// 
-			this.lblDatabase.Text = "数据库：";
 			this.lblDatabase.Location = new System.Drawing.Point(8, 11);
 			this.lblDatabase.Name = "lblDatabase";
 			this.lblDatabase.Size = new System.Drawing.Size(48, 16);
 			this.lblDatabase.TabIndex = 0;
+			this.lblDatabase.Text = "数据库：";
 			// 
 			// cboDatabase
 			// 
 			this.cboDatabase.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.cboDatabase.SelectedIndexChanged += new System.EventHandler(this.cboDatabase_SelectedIndexChanged);
 			this.cboDatabase.Location = new System.Drawing.Point(56, 8);
 			this.cboDatabase.Name = "cboDatabase";
 			this.cboDatabase.Size = new System.Drawing.Size(88, 20);
 			this.cboDatabase.TabIndex = 1;
+			this.cboDatabase.SelectedIndexChanged += new System.EventHandler(this.cboDatabase_SelectedIndexChanged);
 			// 
 			// btnConnect
 			// 
-			this.btnConnect.Text = "连接";
-			this.btnConnect.Click += new System.EventHandler(this.btnConnect_Click);
 			this.btnConnect.Location = new System.Drawing.Point(148, 7);
 			this.btnConnect.Name = "btnConnect";
 			this.btnConnect.Size = new System.Drawing.Size(44, 23);
 			this.btnConnect.TabIndex = 2;
+			this.btnConnect.Text = "连接";
+			this.btnConnect.Click += new System.EventHandler(this.btnConnect_Click);
 			// 
 			// lblTables
 			// 
-			this.lblTables.Text = "表：";
 			this.lblTables.Location = new System.Drawing.Point(8, 40);
 			this.lblTables.Name = "lblTables";
 			this.lblTables.Size = new System.Drawing.Size(184, 16);
 			this.lblTables.TabIndex = 3;
+			this.lblTables.Text = "表：";
 			// 
 			// lstTables
 			// 
-			this.lstTables.SelectedIndexChanged += new System.EventHandler(this.lstTables_SelectedIndexChanged);
 			this.lstTables.Location = new System.Drawing.Point(8, 56);
 			this.lstTables.Name = "lstTables";
 			this.lstTables.Size = new System.Drawing.Size(184, 136);
 			this.lstTables.TabIndex = 4;
+			this.lstTables.SelectedIndexChanged += new System.EventHandler(this.lstTables_SelectedIndexChanged);
 			// 
 			// lblViews
 			// 
-			this.lblViews.Text = "视图：";
 			this.lblViews.Location = new System.Drawing.Point(8, 200);
 			this.lblViews.Name = "lblViews";
 			this.lblViews.Size = new System.Drawing.Size(184, 16);
 			this.lblViews.TabIndex = 5;
+			this.lblViews.Text = "视图：";
 			// 
 			// lstViews
 			// 
-			this.lstViews.SelectedIndexChanged += new System.EventHandler(this.lstViews_SelectedIndexChanged);
 			this.lstViews.Location = new System.Drawing.Point(8, 216);
 			this.lstViews.Name = "lstViews";
 			this.lstViews.Size = new System.Drawing.Size(184, 100);
 			this.lstViews.TabIndex = 6;
+			this.lstViews.SelectedIndexChanged += new System.EventHandler(this.lstViews_SelectedIndexChanged);
 			// 
 			// lblProcs
 			// 
-			this.lblProcs.Text = "存储过程：";
 			this.lblProcs.Location = new System.Drawing.Point(8, 324);
 			this.lblProcs.Name = "lblProcs";
 			this.lblProcs.Size = new System.Drawing.Size(184, 16);
 			this.lblProcs.TabIndex = 7;
+			this.lblProcs.Text = "存储过程：";
 			// 
 			// lstProcs
 			// 
-			this.lstProcs.SelectedIndexChanged += new System.EventHandler(this.lstProcs_SelectedIndexChanged);
 			this.lstProcs.Location = new System.Drawing.Point(8, 340);
 			this.lstProcs.Name = "lstProcs";
 			this.lstProcs.Size = new System.Drawing.Size(184, 100);
 			this.lstProcs.TabIndex = 8;
+			this.lstProcs.SelectedIndexChanged += new System.EventHandler(this.lstProcs_SelectedIndexChanged);
 			// 
 			// lblColumns
 			// 
-			this.lblColumns.Text = "字段(请勾选主键)：";
 			this.lblColumns.Location = new System.Drawing.Point(200, 11);
 			this.lblColumns.Name = "lblColumns";
 			this.lblColumns.Size = new System.Drawing.Size(200, 16);
 			this.lblColumns.TabIndex = 9;
+			this.lblColumns.Text = "字段(请勾选主键)：";
 			// 
 			// clbColumns
 			// 
@@ -304,75 +304,75 @@ namespace RALLANOR.CodePlus
 			// 
 			// lblTbInfo
 			// 
-			this.lblTbInfo.Text = "表说明：";
 			this.lblTbInfo.Location = new System.Drawing.Point(8, 24);
 			this.lblTbInfo.Name = "lblTbInfo";
 			this.lblTbInfo.Size = new System.Drawing.Size(64, 16);
 			this.lblTbInfo.TabIndex = 0;
+			this.lblTbInfo.Text = "表说明：";
 			// 
 			// txtTbInfo
 			// 
-			this.txtTbInfo.Text = "";
 			this.txtTbInfo.Location = new System.Drawing.Point(72, 20);
 			this.txtTbInfo.Name = "txtTbInfo";
 			this.txtTbInfo.Size = new System.Drawing.Size(120, 21);
 			this.txtTbInfo.TabIndex = 1;
+			this.txtTbInfo.Text = "";
 			// 
 			// lblClassName
 			// 
-			this.lblClassName.Text = "类名：";
 			this.lblClassName.Location = new System.Drawing.Point(8, 52);
 			this.lblClassName.Name = "lblClassName";
 			this.lblClassName.Size = new System.Drawing.Size(64, 16);
 			this.lblClassName.TabIndex = 2;
+			this.lblClassName.Text = "类名：";
 			// 
 			// txtClassName
 			// 
-			this.txtClassName.Text = "";
 			this.txtClassName.Location = new System.Drawing.Point(72, 48);
 			this.txtClassName.Name = "txtClassName";
 			this.txtClassName.Size = new System.Drawing.Size(120, 21);
 			this.txtClassName.TabIndex = 3;
+			this.txtClassName.Text = "";
 			// 
 			// lblClassInfo
 			// 
-			this.lblClassInfo.Text = "类说明：";
 			this.lblClassInfo.Location = new System.Drawing.Point(8, 80);
 			this.lblClassInfo.Name = "lblClassInfo";
 			this.lblClassInfo.Size = new System.Drawing.Size(64, 16);
 			this.lblClassInfo.TabIndex = 4;
+			this.lblClassInfo.Text = "类说明：";
 			// 
 			// txtClassInfo
 			// 
-			this.txtClassInfo.Text = "";
 			this.txtClassInfo.Location = new System.Drawing.Point(72, 76);
 			this.txtClassInfo.Name = "txtClassInfo";
 			this.txtClassInfo.Size = new System.Drawing.Size(120, 21);
 			this.txtClassInfo.TabIndex = 5;
+			this.txtClassInfo.Text = "";
 			// 
 			// lblModelClassName
 			// 
-			this.lblModelClassName.Text = "Model类：";
 			this.lblModelClassName.Location = new System.Drawing.Point(8, 108);
 			this.lblModelClassName.Name = "lblModelClassName";
 			this.lblModelClassName.Size = new System.Drawing.Size(64, 16);
 			this.lblModelClassName.TabIndex = 6;
+			this.lblModelClassName.Text = "Model类：";
 			// 
 			// txtModelClassName
 			// 
-			this.txtModelClassName.Text = "";
 			this.txtModelClassName.Location = new System.Drawing.Point(72, 104);
 			this.txtModelClassName.Name = "txtModelClassName";
 			this.txtModelClassName.Size = new System.Drawing.Size(120, 21);
 			this.txtModelClassName.TabIndex = 7;
+			this.txtModelClassName.Text = "";
 			// 
 			// lblVersion
 			// 
-			this.lblVersion.Text = "版本：";
 			this.lblVersion.Location = new System.Drawing.Point(8, 136);
 			this.lblVersion.Name = "lblVersion";
 			this.lblVersion.Size = new System.Drawing.Size(64, 16);
 			this.lblVersion.TabIndex = 8;
+			this.lblVersion.Text = "版本：";
 			// 
 			// cboVersion
 			// 
@@ -387,35 +387,35 @@ namespace RALLANOR.CodePlus
 			// 
 			// chkCachePrams
 			// 
-			this.chkCachePrams.Text = "缓存参数";
 			this.chkCachePrams.Location = new System.Drawing.Point(128, 132);
 			this.chkCachePrams.Name = "chkCachePrams";
 			this.chkCachePrams.Size = new System.Drawing.Size(72, 20);
 			this.chkCachePrams.TabIndex = 10;
+			this.chkCachePrams.Text = "缓存参数";
 			// 
 			// lblControlType
 			// 
-			this.lblControlType.Text = "控件类型：";
 			this.lblControlType.Location = new System.Drawing.Point(8, 164);
 			this.lblControlType.Name = "lblControlType";
 			this.lblControlType.Size = new System.Drawing.Size(64, 16);
 			this.lblControlType.TabIndex = 11;
+			this.lblControlType.Text = "控件类型：";
 			// 
 			// txtControlType
 			// 
-			this.txtControlType.Text = "TextBox";
 			this.txtControlType.Location = new System.Drawing.Point(72, 160);
 			this.txtControlType.Name = "txtControlType";
 			this.txtControlType.Size = new System.Drawing.Size(120, 21);
 			this.txtControlType.TabIndex = 12;
+			this.txtControlType.Text = "TextBox";
 			// 
 			// lblGenType
 			// 
-			this.lblGenType.Text = "生成：";
 			this.lblGenType.Location = new System.Drawing.Point(408, 11);
 			this.lblGenType.Name = "lblGenType";
 			this.lblGenType.Size = new System.Drawing.Size(40, 16);
 			this.lblGenType.TabIndex = 12;
+			this.lblGenType.Text = "生成：";
 			// 
 			// cboGenType
 			// 
@@ -450,42 +450,42 @@ namespace RALLANOR.CodePlus
 			// 
 			// btnGen
 			// 
-			this.btnGen.Text = "生成代码";
-			this.btnGen.Click += new System.EventHandler(this.btnGen_Click);
 			this.btnGen.Location = new System.Drawing.Point(696, 7);
 			this.btnGen.Name = "btnGen";
 			this.btnGen.Size = new System.Drawing.Size(88, 23);
 			this.btnGen.TabIndex = 14;
+			this.btnGen.Text = "生成代码";
+			this.btnGen.Click += new System.EventHandler(this.btnGen_Click);
 			// 
 			// txtOutput
 			// 
 			this.txtOutput.Font = new System.Drawing.Font("Courier New", 9F);
-			this.txtOutput.Multiline = true;
-			this.txtOutput.ScrollBars = System.Windows.Forms.ScrollBars.Both;
-			this.txtOutput.WordWrap = false;
-			this.txtOutput.Text = "";
 			this.txtOutput.Location = new System.Drawing.Point(408, 36);
+			this.txtOutput.Multiline = true;
 			this.txtOutput.Name = "txtOutput";
+			this.txtOutput.ScrollBars = System.Windows.Forms.ScrollBars.Both;
 			this.txtOutput.Size = new System.Drawing.Size(376, 404);
 			this.txtOutput.TabIndex = 15;
+			this.txtOutput.Text = "";
+			this.txtOutput.WordWrap = false;
 			// 
 			// btnRunSQL
 			// 
-			this.btnRunSQL.Text = "执行SQL";
-			this.btnRunSQL.Click += new System.EventHandler(this.btnRunSQL_Click);
 			this.btnRunSQL.Location = new System.Drawing.Point(600, 448);
 			this.btnRunSQL.Name = "btnRunSQL";
 			this.btnRunSQL.Size = new System.Drawing.Size(88, 23);
 			this.btnRunSQL.TabIndex = 16;
+			this.btnRunSQL.Text = "执行SQL";
+			this.btnRunSQL.Click += new System.EventHandler(this.btnRunSQL_Click);
 			// 
 			// btnQuery
 			// 
-			this.btnQuery.Text = "查询";
-			this.btnQuery.Click += new System.EventHandler(this.btnQuery_Click);
 			this.btnQuery.Location = new System.Drawing.Point(696, 448);
 			this.btnQuery.Name = "btnQuery";
 			this.btnQuery.Size = new System.Drawing.Size(88, 23);
 			this.btnQuery.TabIndex = 17;
+			this.btnQuery.Text = "查询";
+			this.btnQuery.Click += new System.EventHandler(this.btnQuery_Click);
 			// 
 			// statusBar
 			// 
