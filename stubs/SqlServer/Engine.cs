@@ -136,40 +136,21 @@ create table if not exists sysdepends (id int, depid int, number smallint, depnu
 
     // ---------------------------------------------------------------- batches
 
-    /// <summary>Runs a script: split on GO lines, each batch run in turn.</summary>
-    public void RunScript(string db, string script)
-    {
-        foreach (var batch in Regex.Split(script, @"^\s*go\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline))
-            if (batch.Trim().Length > 0) Execute(db, batch, null, new Outcome());
-    }
-
-    /// <summary>Runs one batch on the database db; "use" may change it, so the name is handed back.</summary>
-    public string Execute(string db, string sql, Dictionary<string, object> prams, Outcome outcome)
+    /// <summary>Runs a batch or a script (batches split on GO lines) on the database db.</summary>
+    public void Execute(string db, string sql, Dictionary<string, object> prams, Outcome outcome)
     {
         lock (this)
         {
             foreach (var batch in Regex.Split(sql, @"^\s*go\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline))
-                if (batch.Trim().Length > 0) db = ExecuteBatch(db, batch, prams, outcome);
-            return db;
+                if (batch.Trim().Length > 0) ExecuteBatch(db, batch, prams, outcome);
         }
     }
 
-    string ExecuteBatch(string db, string sql, Dictionary<string, object> prams, Outcome outcome)
+    void ExecuteBatch(string db, string sql, Dictionary<string, object> prams, Outcome outcome)
     {
         var con = Connection(db);
         var head = StripComments(sql).Trim();
         Match m;
-        if ((m = Regex.Match(head, @"^use\s+\[?(\w+)\]?\s*;?\s*$", I)).Success)
-        {
-            Connection(m.Groups[1].Value);
-            return CanonicalName(m.Groups[1].Value);
-        }
-        if ((m = Regex.Match(head, @"^create\s+database\s+\[?(\w+)\]?\s*;?\s*$", I)).Success)
-        {
-            if (Exists(m.Groups[1].Value)) throw new SqlError(1801, 16, $"Database '{m.Groups[1].Value}' already exists.");
-            CreateDatabase(m.Groups[1].Value, false);
-            return db;
-        }
         if ((m = Regex.Match(head, @"^(create|alter)\s+(proc|procedure|view)\s+([\[\]\w.]+)", I)).Success)
         {
             string name = ObjectName(m.Groups[3].Value);
@@ -187,7 +168,7 @@ create table if not exists sysdepends (id int, depid int, number smallint, depnu
                 Register(con, name, "P", sql);
             }
             tx.Commit();
-            return db;
+            return;
         }
         if ((m = Regex.Match(head, @"^create\s+table\s+([\[\]\w.]+)\s*\(", I)).Success)
         {
@@ -197,7 +178,8 @@ create table if not exists sysdepends (id int, depid int, number smallint, depnu
                 CreateTable(con, ObjectName(m.Groups[1].Value), head.Substring(m.Length, end - m.Length));
                 tx.Commit();
             }
-            return Rest(db, head.Substring(end + 1), prams, outcome);
+            Rest(db, head.Substring(end + 1), prams, outcome);
+            return;
         }
         if ((m = Regex.Match(head, @"^drop\s+(table|view|proc|procedure)\s+([\[\]\w.]+)\s*;?", I)).Success)
         {
@@ -209,24 +191,21 @@ create table if not exists sysdepends (id int, depid int, number smallint, depnu
                 DropObject(con, name, id);
                 tx.Commit();
             }
-            return Rest(db, head.Substring(m.Length), prams, outcome);
+            Rest(db, head.Substring(m.Length), prams, outcome);
+            return;
         }
         if ((m = Regex.Match(head, @"^alter\s+table\s+([\[\]\w.]+)\s+(add|drop\s+column)\s+(.*?)\s*;?\s*$", I)).Success)
         {
             AlterTable(con, ObjectName(m.Groups[1].Value), m.Groups[2].Value.ToLower().StartsWith("add"), m.Groups[3].Value);
-            return db;
-        }
-        if ((m = Regex.Match(head, @"^exec(ute)?\s+([\[\]\w.]+)\s*(.*)$", I)).Success && !head.Contains('\n'))
-        {
-            outcome.ReturnStatus = ExecuteProcedure(db, ObjectName(m.Groups[2].Value), ExecArguments(m.Groups[3].Value), outcome);
-            return db;
+            return;
         }
         RunSqlite(con, Translate(sql), prams, outcome);
-        return db;
     }
 
-    string Rest(string db, string rest, Dictionary<string, object> prams, Outcome outcome) =>
-        rest.Trim().TrimStart(';').Trim().Length > 0 ? ExecuteBatch(db, rest.Trim().TrimStart(';'), prams, outcome) : db;
+    void Rest(string db, string rest, Dictionary<string, object> prams, Outcome outcome)
+    {
+        if (rest.Trim().TrimStart(';').Trim().Length > 0) ExecuteBatch(db, rest.Trim().TrimStart(';'), prams, outcome);
+    }
 
     void RunSqlite(SqliteConnection con, string sql, Dictionary<string, object> prams, Outcome outcome)
     {
@@ -609,17 +588,6 @@ values (@id, @colid, @name, (select xusertype from systypes where name = @type),
         if (t.Base is "datetime" or "smalldatetime" && v is string s && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)) return d;
         if (t.Base is "int" or "smallint" or "tinyint" or "bigint" or "bit" && v is string n && long.TryParse(n, out long l)) return l;
         return v;
-    }
-
-    static List<(string, object)> ExecArguments(string text)
-    {
-        var list = new List<(string, object)>();
-        foreach (var a in SplitTopLevel(text.Trim().TrimEnd(';')))
-        {
-            var m = Regex.Match(a, @"^(@\w+)\s*=\s*(.*)$", I);
-            list.Add(m.Success ? (m.Groups[1].Value, Literal(m.Groups[2].Value.Trim())) : (null, Literal(a)));
-        }
-        return list;
     }
 
     // ---------------------------------------------------------------- system procedures

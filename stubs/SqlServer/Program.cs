@@ -25,7 +25,7 @@ var engine = new Engine(opts.GetValueOrDefault("data", "sqldata"));
 foreach (var (db, file) in scripts)
 {
     engine.CreateDatabase(db, true);
-    engine.RunScript(db, File.ReadAllText(file));
+    engine.Execute(db, File.ReadAllText(file), null, new Outcome());
 }
 int port = int.Parse(opts.GetValueOrDefault("port", "14330"));
 var listener = new TcpListener(IPAddress.Loopback, port);
@@ -326,9 +326,7 @@ class Session
         var outcome = new Outcome();
         try
         {
-            string before = db;
-            db = engine.Execute(db, sql, null, outcome);
-            if (!db.Equals(before, StringComparison.OrdinalIgnoreCase)) EnvChange(1, db, before);
+            engine.Execute(db, sql, null, outcome);
             WriteOutcome(outcome, 0xFD, true);
         }
         catch (SqlError e)
@@ -380,7 +378,7 @@ class Session
             {
                 case "sp_executesql":
                     var values = prams.Skip(2).Where(x => x.name != null).ToDictionary(x => x.name, x => x.value);
-                    db = engine.Execute(db, (string)prams[0].value, values, outcome);
+                    engine.Execute(db, (string)prams[0].value, values, outcome);
                     break;
                 case "sp_databases":
                     outcome.Items.Add(engine.SpDatabases());
@@ -422,14 +420,7 @@ class Session
             int type = U8();
             switch (type)
             {
-                case 0x30: return (long)U8();
-                case 0x32: return U8() != 0;
-                case 0x34: return (long)(short)U16();
-                case 0x38: return (long)(int)U32();
-                case 0x7F: return BitConverter.ToInt64(Take(8));
-                case 0x3E: return BitConverter.ToDouble(Take(8));
-                case 0x3D: return DateTimeOf(Take(8));
-                case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
+                case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F:
                 {
                     U8();
                     int len = U8();
@@ -441,8 +432,7 @@ class Session
                         0x68 => b[0] != 0,
                         0x6D => len == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b),
                         0x6E => len == 4 ? BitConverter.ToInt32(b) / 10000m : ((long)BitConverter.ToInt32(b, 0) << 32 | BitConverter.ToUInt32(b, 4)) / 10000m,
-                        0x6F => len == 4 ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2)) : DateTimeOf(b),
-                        _ => new Guid(b).ToString()
+                        _ => len == 4 ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2)) : DateTimeOf(b)
                     };
                 }
                 case 0x6A: case 0x6C:
@@ -454,27 +444,6 @@ class Session
                     var mag = new BigInteger(Take(len - 1), isUnsigned: true);
                     decimal d = (decimal)mag / (decimal)Math.Pow(10, scale);
                     return sign == 0 ? -d : d;
-                }
-                case 0x28:
-                {
-                    int len = U8();
-                    if (len == 0) return null;
-                    var b = Take(3);
-                    return new DateTime(1, 1, 1).AddDays(b[0] | b[1] << 8 | b[2] << 16);
-                }
-                case 0x29: case 0x2A: case 0x2B:
-                {
-                    int scale = U8();
-                    int len = U8();
-                    if (len == 0) return null;
-                    var b = Take(len);
-                    int timeLen = scale <= 2 ? 3 : scale <= 4 ? 4 : 5;
-                    long ticks = 0;
-                    for (int i = timeLen - 1; i >= 0; i--) ticks = ticks << 8 | b[i];
-                    ticks *= (long)Math.Pow(10, 7 - scale);
-                    if (type == 0x29) return new DateTime(ticks).ToString("HH:mm:ss.fff");
-                    int days = b[timeLen] | b[timeLen + 1] << 8 | b[timeLen + 2] << 16;
-                    return new DateTime(1, 1, 1).AddDays(days).AddTicks(ticks);
                 }
                 case 0xA7: case 0xAF: case 0xE7: case 0xEF: case 0xA5: case 0xAD:
                 {
