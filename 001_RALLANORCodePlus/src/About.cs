@@ -70,18 +70,20 @@ namespace RALLANOR.CodePlus
 		}
 		private void CheckLastVersion()
 		{
-			long myProductVersion=0;
+			Version myProductVersion=null;
+			try
+			{
 			RALLANOR.CodePlus.WebServices.CodePlusOnNet cp = new RALLANOR.CodePlus.WebServices.CodePlusOnNet();
 			frmMain.SetStatusBarInfo("联网成功...");
 
 			string lastVersion=cp.GetLastVersion();
 			frmMain.SetStatusBarInfo("获得最新版本号...");
 
-			// Dots are stripped and the rest read as one integer, so "1.2.3" becomes 123. Both
-			// strings must hold only digits and dots, or Convert.ToInt64 throws.
-			myProductVersion=Convert.ToInt64(lastVersion.Replace(".",string.Empty));
-			long myLocalversion=Convert.ToInt64(this.ProductVersion.Replace(".",string.Empty));
-			// Only a strictly larger server number counts as newer. Equal numbers show the
+			// Versions are compared part by part, so 1.1.0 is newer than 1.0.10. Text that is
+			// not a version throws, and the catch below reports the failure.
+			myProductVersion=new Version(lastVersion);
+			Version myLocalversion=new Version(this.ProductVersion);
+			// Only a strictly larger server version counts as newer. Equal versions show the
 			// up-to-date message.
 			if(myLocalversion<myProductVersion)
 			{
@@ -90,6 +92,11 @@ namespace RALLANOR.CodePlus
 			else
 			{
 				MessageBox.Show("您现在使用的版本即是最新版本!","信息",MessageBoxButtons.OK,MessageBoxIcon.Information);
+			}
+			}
+			catch
+			{
+				MessageBox.Show("不能连接CodePlus.Net服务！\n或连接超时！","失败",MessageBoxButtons.OK,MessageBoxIcon.Error);
 			}
 			 frmMain.SetStatusBarInfo("完毕!"); 
 		}

@@ -227,13 +227,13 @@ ORDER BY dbo.syscolumns.colid";
         {
             viewSql = viewSql.Replace("\r\n", string.Empty);
             string sbJudgeStr = "FROM";
-            string matchStr = viewSql.Substring(0, viewSql.IndexOf(sbJudgeStr));
+            string matchStr = viewSql.Substring(0, viewSql.IndexOf(sbJudgeStr, StringComparison.OrdinalIgnoreCase));
             sbJudgeStr = "SELECT";
-            matchStr = matchStr.Substring(matchStr.IndexOf(sbJudgeStr));
+            matchStr = matchStr.Substring(matchStr.IndexOf(sbJudgeStr, StringComparison.OrdinalIgnoreCase));
             string[] allcolumns = matchStr.Split(',');
             foreach (string i in allcolumns)
             {
-                if (i.IndexOf(viewColumn) != -1)
+                if (System.Text.RegularExpressions.Regex.IsMatch(i, @"\b" + System.Text.RegularExpressions.Regex.Escape(viewColumn) + @"\b"))
                 {
                     matchStr = i;
                     break;
@@ -250,10 +250,10 @@ ORDER BY dbo.syscolumns.colid";
             else
             {
                 sourceTable = arr[1];
-                if (arr[2].IndexOf(" AS ") != -1)
+                if (arr[2].IndexOf(" AS ", StringComparison.OrdinalIgnoreCase) != -1)
                 {
                     sbJudgeStr = " AS ";
-                    sourceColumn = arr[2].Remove(arr[2].IndexOf(sbJudgeStr), arr[2].Length - arr[2].IndexOf(sbJudgeStr));
+                    sourceColumn = arr[2].Remove(arr[2].IndexOf(sbJudgeStr, StringComparison.OrdinalIgnoreCase), arr[2].Length - arr[2].IndexOf(sbJudgeStr, StringComparison.OrdinalIgnoreCase));
                 }
                 else
                 {
@@ -274,6 +274,8 @@ ORDER BY dbo.syscolumns.colid";
                 i = data.RunCommand(sql);
             }
             catch { }
+            data.Close();
+            data.Dispose();
             if (i != 0)
             {
                 return true;

@@ -10,7 +10,7 @@ namespace RALLANOR.CodePlus
         /// <summary>
         /// This maps a SQL Server type name to the C# type name written into generated code.
         /// Unknown names fall back to "String". The result is compared literally elsewhere
-        /// ("String", "System.Guid"), so changing a returned spelling changes which read/parse code
+        /// ("String", "System.Guid", "System.Byte[]"), so changing a returned spelling changes which read/parse code
         /// is generated.
         /// </summary>
         private string ChangeToCSharpType(string type)
@@ -30,6 +30,7 @@ namespace RALLANOR.CodePlus
                     break;
                 case "binary":
                 case "image":
+                case "timestamp":
                     result = "System.Byte[]";
                     break;
                 case "bit":
@@ -44,7 +45,6 @@ namespace RALLANOR.CodePlus
                     break;
                 case "datetime":
                 case "smalldatetime":
-                case "timestamp":
                     result = "System.DateTime";
                     break;
                 case "decimal":
@@ -214,10 +214,10 @@ namespace RALLANOR.CodePlus
                     result = "Money";
                     break;
                 case "nchar":
-                    result = "Nchar";
+                    result = "NChar";
                     break;
                 case "ntext":
-                    result = "Ntext";
+                    result = "NText";
                     break;
                 case "numeric":
                     result = "Decimal";
@@ -1634,8 +1634,9 @@ namespace RALLANOR.CodePlus
                 {
                     DBColumn col = (DBColumn)((System.Collections.ArrayList)list.DataSource)[i];
                     // Each column's read depends on its mapped type. Strings use ToString(), Guids
-                    // are constructed from the text, nullable columns keep the existing value when
-                    // the reader holds DBNull, and the rest go through Type.Parse of the text.
+                    // are constructed from the text, byte arrays are taken as they are, nullable
+                    // columns keep the existing value when the reader holds DBNull, and the rest go
+                    // through Type.Parse of the text.
                     if (this.ChangeToCSharpType(col.Type) == "String")
                     {
                         result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + " = reader[\"" + col.Name + "\"].ToString();";
@@ -1644,12 +1645,13 @@ namespace RALLANOR.CodePlus
                     {
                         result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + "  = new System.Guid(reader[\"" + col.Name + "\"].ToString());";
                     }
+                    else if (this.ChangeToCSharpType(col.Type) == "System.Byte[]")
+                    {
+                        result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + " = reader[\"" + col.Name + "\"] as System.Byte[];";
+                    }
                     else if (col.IsNullAble)
                     {
-                        // The DBNull fallback here is written as "_" plus the lowercased
-                        // className, which equals modelInstName only when className does not start
-                        // with an uppercase letter.
-                        result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + " = reader[\"" + col.Name + "\"]==System.DBNull.Value?_" + this.LowerFirstLetter(className) + "." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + ":" + this.ChangeToCSharpType(col.Type) + ".Parse(reader[\"" + col.Name + "\"].ToString());";
+                        result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + " = reader[\"" + col.Name + "\"]==System.DBNull.Value?" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + ":" + this.ChangeToCSharpType(col.Type) + ".Parse(reader[\"" + col.Name + "\"].ToString());";
                     }
                     else
                     {
@@ -1742,6 +1744,10 @@ namespace RALLANOR.CodePlus
                     {
                         result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.属性) + "  = new System.Guid(reader[\"" + col.Name + "\"].ToString());";
                     }
+                    else if (this.ChangeToCSharpType(col.Type) == "System.Byte[]")
+                    {
+                        result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.属性) + " = reader[\"" + col.Name + "\"] as System.Byte[];";
+                    }
                     else if (col.IsNullAble)
                     {
                         result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.属性) + " = reader[\"" + col.Name + "\"]==System.DBNull.Value?" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.属性) + ":" + this.ChangeToCSharpType(col.Type) + ".Parse(reader[\"" + col.Name + "\"].ToString());";
@@ -1822,6 +1828,10 @@ namespace RALLANOR.CodePlus
                     else if (this.ChangeToCSharpType(col.Type) == "System.Guid")
                     {
                         result += "\n\t\t\tthis." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + " = new System.Guid(reader[\"" + col.Name + "\"].ToString());";
+                    }
+                    else if (this.ChangeToCSharpType(col.Type) == "System.Byte[]")
+                    {
+                        result += "\n\t\t\tthis." + this.MakeProperProperty(col.Name, PropertyType.私有变量) + " = reader[\"" + col.Name + "\"] as System.Byte[];";
                     }
                     else if (col.IsNullAble)
                     {
@@ -1923,6 +1933,10 @@ namespace RALLANOR.CodePlus
                     else if (this.ChangeToCSharpType(col.Type) == "System.Guid")
                     {
                         result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.属性) + "  = new System.Guid(reader[\"" + col.Name + "\"].ToString());";
+                    }
+                    else if (this.ChangeToCSharpType(col.Type) == "System.Byte[]")
+                    {
+                        result += "\n\t\t\t" + modelInstName + "." + this.MakeProperProperty(col.Name, PropertyType.属性) + " = reader[\"" + col.Name + "\"] as System.Byte[];";
                     }
                     else if (col.IsNullAble)
                     {
@@ -2103,7 +2117,7 @@ namespace RALLANOR.CodePlus
                 case "RegularExpressionValidator":
                     result = "val";
                     break;
-                case "RegularFieldValidator":
+                case "RequiredFieldValidator":
                     result = "rfv";
                     break;
                 case "RangeValidator":
@@ -2333,7 +2347,7 @@ namespace RALLANOR.CodePlus
                             // When CHName is empty, the column name is used as the caption.
                             result += (col.CHName == string.Empty ? col.Name : col.CHName) + "：";
                             result += "<br>";
-                            result += "<asp:TextBox ID=txt" + col.Name + " TextMode=MultiLine runat=server Width=550px Height=192px></asp:TextBox><asp:Label ID=lbl" + col.Name + " runat=server Visible=False></asp:Label>";
+                            result += "<asp:TextBox ID=txt" + this.MakeProperProperty(col.Name, PropertyType.属性) + " TextMode=MultiLine runat=server Width=550px Height=192px></asp:TextBox><asp:Label ID=lbl" + this.MakeProperProperty(col.Name, PropertyType.属性) + " runat=server Visible=False></asp:Label>";
                             result += TableCreate(TableElement.TdEnd);
                             result += TableCreate(TableElement.TrEnd);
                             result += TableCreate(TableElement.TrBegin);
@@ -2348,7 +2362,7 @@ namespace RALLANOR.CodePlus
                             result += TableCreate(TableElement.TdBegin, "#EBF0F9", string.Empty, string.Empty, "DataTableTd", tableWidth, string.Empty);
                             result += (col.CHName == string.Empty ? col.Name : col.CHName) + "：";
                             result += "<br>";
-                            result += "<asp:TextBox ID=txt" + col.Name + " runat=server width=168px></asp:TextBox><asp:Label id=lbl" + col.Name + " runat=server Visible=False></asp:Label>";
+                            result += "<asp:TextBox ID=txt" + this.MakeProperProperty(col.Name, PropertyType.属性) + " runat=server width=168px></asp:TextBox><asp:Label id=lbl" + this.MakeProperProperty(col.Name, PropertyType.属性) + " runat=server Visible=False></asp:Label>";
                             result += TableCreate(TableElement.TdEnd);
                             result += TableCreate(TableElement.TrEnd);
                             result += TableCreate(TableElement.TrBegin);
@@ -2370,7 +2384,7 @@ namespace RALLANOR.CodePlus
                             result += TableCreate(TableElement.TdBegin, "#EBF0F9", string.Empty, string.Empty, "DataTableTd", tableWidth, string.Empty, 2.ToString());
                             result += (col.CHName == string.Empty ? col.Name : col.CHName) + "：";
                             result += "<br>";
-                            result += "<asp:TextBox id=txt" + col.Name + " TextMode=MultiLine runat=server Width=550px Height=192px></asp:TextBox><asp:Label id=lbl" + col.Name + " runat=server Visible=False></asp:Label>";
+                            result += "<asp:TextBox id=txt" + this.MakeProperProperty(col.Name, PropertyType.属性) + " TextMode=MultiLine runat=server Width=550px Height=192px></asp:TextBox><asp:Label id=lbl" + this.MakeProperProperty(col.Name, PropertyType.属性) + " runat=server Visible=False></asp:Label>";
                             result += TableCreate(TableElement.TdEnd);
                             result += TableCreate(TableElement.TrEnd);
                             result += TableCreate(TableElement.TrBegin);
@@ -2384,7 +2398,7 @@ namespace RALLANOR.CodePlus
                             result += TableCreate(TableElement.TdBegin, "#EBF0F9", string.Empty, string.Empty, "DataTableTd", tableWidth, string.Empty);
                             result += (col.CHName == string.Empty ? col.Name : col.CHName) + "：";
                             result += "<br>";
-                            result += "<asp:TextBox id=txt" + col.Name + " runat=server width=168px></asp:TextBox><asp:Label id=lbl" + col.Name + " runat=server Visible=False></asp:Label>";
+                            result += "<asp:TextBox id=txt" + this.MakeProperProperty(col.Name, PropertyType.属性) + " runat=server width=168px></asp:TextBox><asp:Label id=lbl" + this.MakeProperProperty(col.Name, PropertyType.属性) + " runat=server Visible=False></asp:Label>";
                             result += TableCreate(TableElement.TdEnd);
                         }
                     }

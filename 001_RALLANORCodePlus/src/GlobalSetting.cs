@@ -36,6 +36,7 @@ namespace RALLANOR.CodePlus
                     ieProxy.Server = string.Empty;
                     ieProxy.port = 0;
                 }
+                key.Close();
 
                 return ieProxy;
             }

@@ -516,9 +516,11 @@ namespace RALLANOR.CodePlus
 				CodePlusOnNet test = new CodePlusOnNet();
 				test.Proxy  = new System.Net.WebProxy(this.txtProxyIP.Text , int.Parse(this.txtProxyPort.Text));
 				string v = test.GetLastVersion();
-				this.frmMain.SetStatusBarInfo("连接CodePlus.Net成功...");
 				if(v!=null)
+				{
+					this.frmMain.SetStatusBarInfo("连接CodePlus.Net成功...");
 					MessageBox.Show("该代理能成功连接CodePlus.Net服务！","成功",MessageBoxButtons.OK,MessageBoxIcon.Information);
+				}
 				else
 				MessageBox.Show("该代理不能连接CodePlus.Net服务！\n或连接超时！","失败",MessageBoxButtons.OK,MessageBoxIcon.Error);
 			}
@@ -574,12 +576,16 @@ namespace RALLANOR.CodePlus
 			conn  = new SqlConnection(builder.ConnectionString);
 			conn.Open();
 			conn.Close();
-			conn.Dispose();
 			}
 			catch(Exception e)
 			{
 				boolResult = false;
 				MessageBox.Show("不能正常连接数据库，返回如下错误信息：\n"+e.ToString());
+			}
+			finally
+			{
+				if(conn!=null)
+					conn.Dispose();
 			}
 			return boolResult;
 		}

@@ -22,7 +22,7 @@ namespace RallaNor.Web.UI.WebControls
 		private bool needConfirm = false;
 		private string confirmString="你确认要继续？" ;
 		[ System.ComponentModel.Category("Appearance"),
-		System.ComponentModel.DefaultValue("你确认要继续？..."),
+		System.ComponentModel.DefaultValue("你确认要继续？"),
 		System.ComponentModel.Description("确认信息")]
 		public string ConfirmString
 		{
@@ -43,11 +43,15 @@ namespace RallaNor.Web.UI.WebControls
 		{
 			System.Text.StringBuilder sb=new System.Text.StringBuilder();
 
-			// Runs client validation first when the validation script is on the page, so a failed
-			// check stops before any confirm prompt or disabling.
+			// Runs client validation of the button's ValidationGroup first when the button causes
+			// validation and the validation script is on the page, so a failed check stops before
+			// any confirm prompt or disabling.
+			if (this.CausesValidation)
+			{
 			sb.Append("if (typeof(Page_ClientValidate) == 'function') { ");
-            sb.Append("if (Page_ClientValidate() == false");
+            sb.AppendFormat("if (Page_ClientValidate('{0}') == false", this.ValidationGroup);
 			sb.Append(") { return false; }} ");
+			}
 
 			if (needConfirm)
 			{

@@ -250,9 +250,9 @@ namespace RallaNor.Web.UI.WebControls
 							{
 								if(j>0)
 									appendUrl+="&";
-								// Each parameter value names a column whose value for this row is
-								// appended, e.g. "id=12&type=3".
-								appendUrl+=this.UrlParameters[j].Name+"="+this.dataSource[i][this.UrlParameters[j].Value].ToString();
+								// A parameter value that names a column is replaced by that column's
+								// value for this row, e.g. "id=12&type=3"; any other value is a constant.
+								appendUrl+=this.UrlParameters[j].Name+"="+(this.dataSource.Table.Columns.Contains(this.UrlParameters[j].Value)?this.dataSource[i][this.UrlParameters[j].Value].ToString():this.UrlParameters[j].Value);
 							}
 						}
 
@@ -339,14 +339,16 @@ namespace RallaNor.Web.UI.WebControls
 				)
 				{
 					//Init some proper varables.
-					if( !CheckMemberExistInDataSource(this.nodeCheckBoxMember))
+					if( this.useDBCheckBoxSet && !CheckMemberExistInDataSource(this.nodeCheckBoxMember))
 						this.useDBCheckBoxSet=false;
-					if( !CheckMemberExistInDataSource(this.nodeUrlPathMember))
+					if( this.useUrlDBPath && !CheckMemberExistInDataSource(this.nodeUrlPathMember))
 						this.useUrlDBPath=false;
 					if( this.checkBoxHasCheckedMember!=string.Empty && CheckMemberExistInDataSource(this.checkBoxHasCheckedMember))
 						this.hasCheckBoxHasCheckedMember=true;
 
-					// An empty view yields no tree and returns false.
+					// An empty view yields no tree and returns false. The filter left by an earlier
+					// build is cleared first, so a second DataBind sees every row.
+					this.dataSource.RowFilter=String.Empty;
 					if (this.dataSource.Count==0) {
 						return false;
 					}
@@ -376,10 +378,11 @@ namespace RallaNor.Web.UI.WebControls
 					return false;
 				}
 			}
-			catch
+			catch(Exception e)
 			{
 				// Any exception while building leaves a possibly partial tree and returns false;
-				// errorMsg holds only member check failures.
+				// its message is added to errorMsg.
+				this.errorMsg+="<br>"+e.Message;
 				return false;
 			}
 		}
@@ -449,8 +452,9 @@ namespace RallaNor.Web.UI.WebControls
 		/// </summary>
 		public override void DataBind()
 		{
-			// The tree is built before the base binding; Nodes is not cleared first, so binding
-			// twice adds the nodes again.
+			// The tree is rebuilt from an empty Nodes before the base binding, so binding twice
+			// gives the same tree.
+			this.Nodes.Clear();
 			BulidTree();
 			base.DataBind ();
 		}

@@ -319,7 +319,10 @@ namespace RallaNor.Web.UI.WebControls
 			// Text.
 			tbox.Text = Text;
 			tbox.ToolTip = this.ToolTip;
-			tbox.ReadOnly = ReadOnly;
+			// Read-only is set on the client only: a server-side ReadOnly text box ignores the
+			// posted value, and the date picked on the client would be lost.
+			if (ReadOnly)
+				tbox.Attributes["readonly"] = "readonly";
 
 			HtmlImage img = new HtmlImage();
 			img.ID = "datepickerbtn";
@@ -451,9 +454,7 @@ namespace RallaNor.Web.UI.WebControls
 		{
 
 			RallaNor.Web.UI.WebControls.DatePicker datepicker=((RallaNor.Web.UI.WebControls.DatePicker)this.Component);
-			// Only changes design-time style; the markup below mirrors the runtime table layout
-			// without script.
-			datepicker.Style.Add("position","statis");
+			// The markup below mirrors the runtime table layout without script.
 
 			System.Web.UI.WebControls.Table table=new System.Web.UI.WebControls.Table();
 			table.BorderWidth=System.Web.UI.WebControls.Unit.Pixel(0);
@@ -461,6 +462,8 @@ namespace RallaNor.Web.UI.WebControls
 			table.CellSpacing=0;
 			table.Width=datepicker.Width;
 			table.Height=datepicker.Height;
+			// Only the design-time table takes the position style, not the component itself.
+			table.Style.Add("position","static");
 
 			System.Web.UI.WebControls.TableRow row=new System.Web.UI.WebControls.TableRow();
 			System.Web.UI.WebControls.TableCell c1=new System.Web.UI.WebControls.TableCell();

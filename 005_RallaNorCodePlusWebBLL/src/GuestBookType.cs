@@ -49,8 +49,10 @@ namespace RallaNor.CodePlus.Web.BLL
 		{
 			RallaNor.CodePlus.Web.Model.GuestBookTypeInfo model = new RallaNor.CodePlus.Web.Model.GuestBookTypeInfo();
 			RallaNor.CodePlus.Web.DAL.GuestBookType bll=new RallaNor.CodePlus.Web.DAL.GuestBookType();
-			// Init replaces the model created above through its out parameter.
-			bll.Init(id,out model);
+			// Init replaces the model created above through its out parameter; an id with no row
+			// changes nothing.
+			if(!bll.Init(id,out model))
+				return false;
 			model.Active=!model.Active;
 			return bll.Update(model);
 		}
@@ -62,7 +64,8 @@ namespace RallaNor.CodePlus.Web.BLL
 		{
 			RallaNor.CodePlus.Web.Model.GuestBookTypeInfo model = new RallaNor.CodePlus.Web.Model.GuestBookTypeInfo();
 			RallaNor.CodePlus.Web.DAL.GuestBookType bll=new RallaNor.CodePlus.Web.DAL.GuestBookType();
-			bll.Init(id,out model);
+			if(!bll.Init(id,out model))
+				return false;
 			model.Name=typeName;
 			return bll.Update(model);
 		}

@@ -40,6 +40,7 @@
 		<rn:UrlParam Name="title" Value="Title" />
 	</rn:DBTreeView>
 	<p><rn:Button id="btnSubmit" runat="server" Text="提交" NeedConfirm="true" ConfirmString="确定提交吗？" WaitText="提交中..." OnClick="btnSubmit_Click" />
+	<rn:Button id="btnCancel" runat="server" Text="取消" CausesValidation="false" />
 	<asp:Label id="lblPosted" runat="server" /></p>
 </form>
 </body>

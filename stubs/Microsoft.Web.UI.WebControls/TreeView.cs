@@ -105,6 +105,11 @@ namespace Microsoft.Web.UI.WebControls
 			list.Add(node);
 		}
 
+		public void Clear()
+		{
+			list.Clear();
+		}
+
 		public IEnumerator GetEnumerator()
 		{
 			return list.GetEnumerator();

@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using RALLANOR.CodePlus;
 using RALLANOR.CodePlus.WebServices;
 using Xunit;
@@ -24,6 +29,27 @@ namespace CodePlus.Tests
         {
             Assert.Equal("http://127.0.0.1:8080/services/codeplus.asmx", service.Url);
             Assert.Equal("1.0.0.1", service.GetLastVersion());
+        }
+
+        [Fact]
+        public void CheckLastVersion_OfADeadService_ShowsTheFailureAndKeepsRunning()
+        {
+            GlobalSetting.AppConfigSet("InternetServicesUri", "127.0.0.1:1");
+            About about = new About();
+            about.frmMain = new Default();
+            Thread check = new Thread(() => typeof(About).GetMethod("CheckLastVersion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(about, null));
+            check.Start();
+            Form box = null;
+            for (int i = 0; i < 200 && box == null; i++)
+            {
+                Thread.Sleep(100);
+                foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+                    if (form.Text == "失败")
+                        box = form;
+            }
+            Assert.NotNull(box);
+            box.Invoke(new MethodInvoker(box.Close));
+            Assert.True(check.Join(5000));
         }
 
         [Fact]

@@ -69,6 +69,11 @@ namespace CodePlus.Tests
             Assert.Equal("商品名称", ((DBColumn)cols[1]).CHName);
             Assert.Equal("数量", ((DBColumn)cols[2]).CHName);
             Assert.StartsWith("CREATE VIEW dbo.GoodsOrders", manage.GetProcSource("shop", "GoodsOrders").Replace("-- Sample database", "").TrimStart());
+
+            SqlStandIn.Exec("shop", "create view dbo.GoodsLower as select dbo.Goods.Id, dbo.Goods.Name as GoodsName from dbo.Goods");
+            cols = manage.GetColumns("shop", "GoodsLower");
+            SqlStandIn.Exec("shop", "drop view dbo.GoodsLower");
+            Assert.Equal("商品名称", ((DBColumn)cols[1]).CHName);
         }
 
         [Fact]
@@ -112,6 +117,25 @@ namespace CodePlus.Tests
             Assert.Equal(1, reader["found"]);
             reader.Close();
             SqlStandIn.Exec("shop", "drop procedure T_Create\ngo\ndrop procedure T_CheckExistOfId\ngo\ndrop table T");
+        }
+
+        /// <summary>Client connections to the stand-in's port 14330 (37FA) that are established (01).</summary>
+        private static int ConnectionsToStandIn()
+        {
+            int n = 0;
+            foreach (string line in System.IO.File.ReadAllLines("/proc/net/tcp"))
+                if (line.Contains(":37FA 01 "))
+                    n++;
+            return n;
+        }
+
+        [Fact]
+        public void RunSQL_ReleasesItsConnection()
+        {
+            int before = ConnectionsToStandIn();
+            for (int i = 0; i < 20; i++)
+                Assert.True(manage.RunSQL("update Goods set Stock=Stock where Id=1", "shop"));
+            Assert.InRange(ConnectionsToStandIn() - before, -20, 1);
         }
 
         [Fact]

@@ -18,6 +18,11 @@ namespace CodePlus.Tests
             cols.Add(new DBColumn { Name = "user_name", Type = "varchar", Length = 50, IsNullAble = true, CHName = "", DefaultValue = "" });
             cols.Add(new DBColumn { Name = "Price", Type = "decimal", Length = 9, Xprec = 18, Xscale = 2, CHName = "价格", DefaultValue = "(0)" });
             cols.Add(new DBColumn { Name = "Memo", Type = "text", Length = 16, IsNullAble = true, CHName = "", DefaultValue = "" });
+            return Columns(cols, keys);
+        }
+
+        internal static CheckedListBox Columns(ArrayList cols, params int[] keys)
+        {
             Form form = new Form();
             CheckedListBox list = new CheckedListBox();
             form.Controls.Add(list);
@@ -65,6 +70,31 @@ namespace CodePlus.Tests
         }
 
         [Fact]
+        public void ClassCode_NationalBinaryAndRowversionColumns_GetTypesAndReadsThatCompile()
+        {
+            ArrayList cols = new ArrayList();
+            cols.Add(new DBColumn { Name = "Id", Type = "int", Length = 4 });
+            cols.Add(new DBColumn { Name = "Title", Type = "nchar", Length = 20 });
+            cols.Add(new DBColumn { Name = "Body", Type = "ntext", Length = 16, IsNullAble = true });
+            cols.Add(new DBColumn { Name = "Photo", Type = "image", Length = 16, IsNullAble = true });
+            cols.Add(new DBColumn { Name = "Ver", Type = "timestamp", Length = 8 });
+            cols.Add(new DBColumn { Name = "Hits", Type = "int", Length = 4, IsNullAble = true });
+            CheckedListBox list = Columns(cols, 0);
+            string create = gen.GenClassMethodCreate(list, "T", "TDal", "", "My.Model.TInfo", 1, false);
+            Assert.Contains("data.MakeInParam(\"@Title\",System.Data.SqlDbType.NChar,20,title)", create);
+            Assert.Contains("data.MakeInParam(\"@Body\",System.Data.SqlDbType.NText,0,body)", create);
+            Assert.Contains("System.Byte[] ver", create);
+            string init = gen.GenClassMethodInit(list, "T", "TDal", "", "My.Model.TInfo", 1, false);
+            Assert.Contains("this.m_Photo = reader[\"Photo\"] as System.Byte[];", init);
+            Assert.Contains("this.m_Ver = reader[\"Ver\"] as System.Byte[];", init);
+            string select = gen.GenClassMethodSelectToArrayList(list, "T", "TDal", "", "My.Model.TInfo", 1, false);
+            Assert.Contains("tDal.m_Hits = reader[\"Hits\"]==System.DBNull.Value?tDal.m_Hits:Int32.Parse(", select);
+            Assert.Contains("tDal.m_Ver = reader[\"Ver\"] as System.Byte[];", select);
+            Assert.Contains("tInfo.Photo = reader[\"Photo\"] as System.Byte[];", gen.GenClassMethodSelectToArrayList(list, "T", "TDal", "", "My.Model.TInfo", 2, false));
+            Assert.Contains("tInfo.Ver = reader[\"Ver\"] as System.Byte[];", gen.GenClassMethodInit(list, "T", "TDal", "", "My.Model.TInfo", 2, false));
+        }
+
+        [Fact]
         public void ClassCodeVersion2_UsesTheStaticDatabaseAndTheModelClass()
         {
             CheckedListBox list = Columns(0);
@@ -105,6 +135,8 @@ namespace CodePlus.Tests
             string page = gen.GenPresDataAccessPage(list, "My.Model.TInfo");
             Assert.Contains("My.Model.TInfo的数据显示与处理片断", page);
             Assert.Contains("价格：<br><asp:TextBox ID=txtPrice runat=server", page);
+            Assert.Contains("this.txtUserName.Text", source);
+            Assert.Contains("user_name：<br><asp:TextBox id=txtUserName runat=server width=168px></asp:TextBox><asp:Label id=lblUserName ", page);
             Assert.Contains("<asp:TextBox id=txtMemo TextMode=MultiLine", page);
         }
 

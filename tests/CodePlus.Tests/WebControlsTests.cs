@@ -33,8 +33,10 @@ namespace CodePlus.Tests
         {
             string page = Get(PageUrl);
             string onclick = Regex.Match(page, "name=\"btnSubmit\"[^>]*onclick=\"([^\"]*)\"").Groups[1].Value;
-            Assert.Equal("if (typeof(Page_ClientValidate) == 'function') { if (Page_ClientValidate() == false) { return false; }} "
+            Assert.Equal("if (typeof(Page_ClientValidate) == 'function') { if (Page_ClientValidate('') == false) { return false; }} "
                 + "if (confirm('确定提交吗？') == false){return false;}this.value = '提交中...';this.disabled = true;__doPostBack('btnSubmit','');", onclick);
+            onclick = Regex.Match(page, "name=\"btnCancel\"[^>]*onclick=\"([^\"]*)\"").Groups[1].Value;
+            Assert.Equal("this.value = '提交中...';this.disabled = true;__doPostBack('btnCancel','');", onclick);
         }
 
         [Fact]
@@ -42,7 +44,7 @@ namespace CodePlus.Tests
         {
             string page = Get(PageUrl);
             Assert.Contains("<input type=\"text\" name=\"dpRange$txt\" id=\"dpRange_txt\"", page);
-            Assert.Contains("<input type=\"text\" readonly=\"ReadOnly\" name=\"dpAfter$txt\" id=\"dpAfter_txt\"", page);
+            Assert.Contains("<input type=\"text\" name=\"dpAfter$txt\" id=\"dpAfter_txt\" readonly=\"readonly\"", page);
             Assert.Contains("onclick=\"g_Calendar.show(event,'dpRange_txt',true,'yyyy-mm-dd',new Date(2004,0,1),new Date(2004,11,31)); return false;\"", page);
             Assert.Contains("onclick=\"g_Calendar.show(event,'dpAfter_txt',true,'yyyy-mm-dd', new Date(),new Date().addDays(6)); return false;\"", page);
             Assert.Contains("onclick=\"g_Calendar.show(event,'dpAny_txt',true, 'yyyy-mm-dd'); return false;\"", page);
@@ -73,7 +75,7 @@ namespace CodePlus.Tests
         }
 
         [Fact]
-        public void Postback_KeepsTheDateNormalised()
+        public void Postback_KeepsEachPickedDateNormalised()
         {
             string page = Get(PageUrl);
             NameValueCollection form = new NameValueCollection();
@@ -82,16 +84,18 @@ namespace CodePlus.Tests
             form["__EVENTTARGET"] = "btnSubmit";
             form["__EVENTARGUMENT"] = "";
             form["dpRange$txt"] = "2004-01-05";
+            form["dpAfter$txt"] = "2004-01-06";
             using (WebClient client = new WebClient())
             {
                 string posted = Encoding.UTF8.GetString(client.UploadValues(PageUrl, form));
                 Assert.Contains("<input type=\"text\" value=\"2004-1-5\" name=\"dpRange$txt\"", posted);
                 Assert.Contains("<span id=\"lblPosted\">已提交：2004-1-5</span>", posted);
+                Assert.Contains("<input type=\"text\" value=\"2004-1-6\" name=\"dpAfter$txt\"", posted);
             }
         }
 
         [Fact]
-        public void DBTreeView_WithTwoSegmentRoots_StartsBelowTheirParent()
+        public void DBTreeView_WithTwoSegmentRoots_StartsBelowTheirParent_AndRebindsWithConstantUrlParameters()
         {
             DataTable codes = new DataTable();
             codes.Columns.Add("Code");
@@ -108,6 +112,13 @@ namespace CodePlus.Tests
             Assert.Equal(new[] { "100100", "100101" }, new[] { tree.Nodes[0].ID, tree.Nodes[1].ID });
             Assert.Equal("A1", tree.Nodes[0].Nodes[0].Text);
             Assert.Null(tree.Nodes[0].NavigateUrl);
+
+            tree.UrlPath = "Node.aspx";
+            tree.UrlParameters.Add(new UrlParam { Name = "code", Value = "Code" });
+            tree.UrlParameters.Add(new UrlParam { Name = "from", Value = "menu" });
+            tree.DataBind();
+            Assert.Equal(2, tree.Nodes.Count);
+            Assert.Equal("Node.aspx?code=100101&from=menu", tree.Nodes[1].NavigateUrl);
         }
 
         [Fact]

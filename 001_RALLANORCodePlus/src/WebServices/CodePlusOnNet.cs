@@ -40,7 +40,7 @@ namespace RALLANOR.CodePlus.WebServices {
 
                 proxy = GlobalSetting.AppConfigGet("Proxy");
                 string p = GlobalSetting.AppConfigGet("ProxyPort");
-                proxyPort = p == string.Empty ? 0 : Convert.ToInt32(p);
+                int.TryParse(p, out proxyPort);
                 string tempBool = GlobalSetting.AppConfigGet("EnableCustomProxy");
                 enalbeProxy = tempBool == "true" ? true : false;
                 tempBool = GlobalSetting.AppConfigGet("SameAsInternetSettings");
