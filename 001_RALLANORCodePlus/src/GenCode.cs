@@ -10,8 +10,8 @@ namespace RALLANOR.CodePlus
         /// <summary>
         /// This maps a SQL Server type name to the C# type name written into generated code.
         /// Unknown names fall back to "String". The result is compared literally elsewhere
-        /// ("String", "System.Guid", "System.Byte[]"), so changing a returned spelling changes which read/parse code
-        /// is generated.
+        /// ("String", "System.Guid", "System.Byte[]"), so changing a returned spelling changes which
+        /// read/parse code is generated.
         /// </summary>
         private string ChangeToCSharpType(string type)
         {

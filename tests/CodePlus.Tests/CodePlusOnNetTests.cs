@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -43,7 +42,7 @@ namespace CodePlus.Tests
             for (int i = 0; i < 200 && box == null; i++)
             {
                 Thread.Sleep(100);
-                foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     if (form.Text == "失败")
                         box = form;
             }
