@@ -3,4 +3,4 @@
 cd "$(dirname "$0")"
 stubs/registry/seed.sh
 export MONO_IOMAP=all
-exec mono 001_RALLANORCodePlus/bin/Debug/net48/CodePlus.exe "$@"
+exec mono RALLANOR.CodePlus/bin/Debug/net48/CodePlus.exe "$@"

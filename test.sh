@@ -11,7 +11,7 @@ dotnet build CodePlus.slnx -nologo -v q -clp:ErrorsOnly
 SQLDATA=$(mktemp -d)
 dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll --port 14330 --data "$SQLDATA" \
 	--user sa --password 'CodePlus#2004' --script shop=stubs/SqlServer/shop.sql \
-	--script GuestBook=004_RallaNorCodePlusWebDAL/sql/GuestBook.sql &
+	--script GuestBook=RallaNor.CodePlus.Web.DAL/sql/GuestBook.sql &
 SQLPID=$!
 trap 'kill $SQLPID; rm -rf "$SQLDATA"; "$ROOT/stubs/web/start.sh" stop' EXIT
 stubs/web/start.sh

@@ -13,7 +13,7 @@ if [ -f "$RUN/fastcgi.pid" ]; then kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null;
 if [ -f "$RUN/tinyproxy.pid" ]; then kill "$(cat "$RUN/tinyproxy.pid")" 2>/dev/null; fi
 [ "$1" = stop ] && exit 0
 mkdir -p "$RUN" "$ROOT/examples/WebControlsExample/bin"
-cp "$ROOT"/003_RallaNorWebUIWebControls/bin/Debug/net48/*.dll "$ROOT/examples/WebControlsExample/bin/"
+cp "$ROOT"/RallaNor.Web.UI.WebControls/bin/Debug/net48/*.dll "$ROOT/examples/WebControlsExample/bin/"
 for f in nginx tinyproxy; do
 	sed -e "s#@ROOT@#$ROOT#g" -e "s#@RUN@#$RUN#g" -e "s#@PORT@#$PORT#g" -e "s#@FASTCGI@#$FASTCGI#g" \
 		-e "s#@PROXY@#$PROXY#g" "$ROOT/stubs/web/$f.conf.in" > "$RUN/$f.conf"
