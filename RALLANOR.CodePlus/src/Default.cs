@@ -433,8 +433,8 @@ namespace RALLANOR.CodePlus
 													"GenClassMethodModify",
 													"GenClassMethodDelete",
 													"GenClassMethodSelect",
-													"GenClassMethodSelectIoDataSet",
-													"GenClassMethodSelectIoXmlReader",
+													"GenClassMethodSelectToDataSet",
+													"GenClassMethodSelectToXmlReader",
 													"GenClassMethodSelectToArrayList",
 													"GenClassMethodInit",
 													"GenClassMethodIsExist",
@@ -736,8 +736,8 @@ namespace RALLANOR.CodePlus
 					case "GenClassMethodModify": result = genCode.GenClassMethodModify(list,tbName,className,classInfo,modelClassName,version,enableCachePrams); break;
 					case "GenClassMethodDelete": result = genCode.GenClassMethodDelete(list,tbName,className,classInfo,version,enableCachePrams); break;
 					case "GenClassMethodSelect": result = genCode.GenClassMethodSelect(list,tbName,className,classInfo,version,enableCachePrams); break;
-					case "GenClassMethodSelectIoDataSet": result = genCode.GenClassMethodSelectIoDataSet(list,tbName,className,classInfo,version,enableCachePrams); break;
-					case "GenClassMethodSelectIoXmlReader": result = genCode.GenClassMethodSelectIoXmlReader(list,tbName,className,classInfo,version,enableCachePrams); break;
+					case "GenClassMethodSelectToDataSet": result = genCode.GenClassMethodSelectToDataSet(list,tbName,className,classInfo,version,enableCachePrams); break;
+					case "GenClassMethodSelectToXmlReader": result = genCode.GenClassMethodSelectToXmlReader(list,tbName,className,classInfo,version,enableCachePrams); break;
 					case "GenClassMethodSelectToArrayList": result = genCode.GenClassMethodSelectToArrayList(list,tbName,className,classInfo,modelClassName,version,enableCachePrams); break;
 					case "GenClassMethodInit": result = genCode.GenClassMethodInit(list,tbName,className,classInfo,modelClassName,version,enableCachePrams); break;
 					case "GenClassMethodIsExist": result = genCode.GenClassMethodIsExist(list,tbName,className,classInfo,version,enableCachePrams); break;

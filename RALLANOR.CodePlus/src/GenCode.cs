@@ -736,10 +736,9 @@ namespace RALLANOR.CodePlus
             else
             {
                 string[] sp = normal.Split('_');
-                int pos = 0;
                 for (int i = 0; i < sp.Length; i++)
                 {
-                    if (pos == 0)
+                    if (i == 0)
                     {
                         result += ("m_" + sp[i]);
                     }
@@ -747,7 +746,6 @@ namespace RALLANOR.CodePlus
                     {
                         result += this.UpperFirstLetter(sp[i]);
                     }
-                    pos++;
                 }
             }
             return result;
@@ -793,34 +791,30 @@ namespace RALLANOR.CodePlus
         }
 
         /// <summary>
-        /// This writes one private field per column, followed by its public property. Fields are
-        /// gathered in result2 and properties in proValue, so all fields come out before all
-        /// properties. A column with a CHName gets a trailing line comment on the field and an XML
-        /// summary on the property.
+        /// This writes one private field per column, followed by its public property. Fields and
+        /// properties are gathered apart, so all fields come out before all properties. A column
+        /// with a CHName gets a trailing line comment on the field and an XML summary on the
+        /// property.
         /// </summary>
         public string GenClassProperty(CheckedListBox list)
         {
-            string result1 = string.Empty;
-            string result2 = string.Empty;
-            string proName = string.Empty;
-            string proValue = string.Empty;
+            string fields = string.Empty;
+            string fieldName = string.Empty;
+            string properties = string.Empty;
             for (int i = 0; i < list.Items.Count; i++)
             {
                 DBColumn col = (DBColumn)((System.Collections.ArrayList)list.DataSource)[i];
-                proName = this.MakeProperProperty(col.Name, PropertyType.私有变量);
-                result2 += "\n\tprivate " + this.ChangeToCSharpType(col.Type) + " " + proName + ";";
-                result2 += col.CHName == string.Empty ? string.Empty : "\t//" + col.CHName;
+                fieldName = this.MakeProperProperty(col.Name, PropertyType.私有变量);
+                fields += "\n\tprivate " + this.ChangeToCSharpType(col.Type) + " " + fieldName + ";";
+                fields += col.CHName == string.Empty ? string.Empty : "\t//" + col.CHName;
                 if (col.CHName != string.Empty)
                 {
-                    proValue += "\n\t///<summary>\n\t///" + col.CHName + "\n\t///</summary>";
+                    properties += "\n\t///<summary>\n\t///" + col.CHName + "\n\t///</summary>";
                 }
-                proValue += "\n\tpublic " + this.ChangeToCSharpType(col.Type) + " " + this.MakeProperProperty(col.Name, PropertyType.属性);
-                proValue += "\n\t{\n\t\tget { return " + proName + ";}\n\t\tset { " + proName + " = value;}\n\t}";
+                properties += "\n\tpublic " + this.ChangeToCSharpType(col.Type) + " " + this.MakeProperProperty(col.Name, PropertyType.属性);
+                properties += "\n\t{\n\t\tget { return " + fieldName + ";}\n\t\tset { " + fieldName + " = value;}\n\t}";
             }
-            result1=result2;
-            result1 += "\n";
-            result1 += proValue;
-            return result1;
+            return fields + "\n" + properties;
         }
 
         /// <summary>
@@ -1384,7 +1378,7 @@ namespace RALLANOR.CodePlus
             return result;
         }
 
-        public string GenClassMethodSelectIoDataSet(CheckedListBox list, string tbName, string className, string classInfo, int version, bool enableCachePrams)
+        public string GenClassMethodSelectToDataSet(CheckedListBox list, string tbName, string className, string classInfo, int version, bool enableCachePrams)
         {
             string result = string.Empty;
             string selectMethodPostion = string.Empty;
@@ -1478,7 +1472,7 @@ namespace RALLANOR.CodePlus
             return result;
         }
 
-        public string GenClassMethodSelectIoXmlReader(CheckedListBox list, string tbName, string className, string classInfo, int version, bool enableCachePrams)
+        public string GenClassMethodSelectToXmlReader(CheckedListBox list, string tbName, string className, string classInfo, int version, bool enableCachePrams)
         {
             string result = string.Empty;
             string selectMethodPostion = string.Empty;
@@ -2100,10 +2094,10 @@ namespace RALLANOR.CodePlus
         /// This maps a control type name to its ID prefix by an exact, case-sensitive match.
         /// Unlisted names get "cc".
         /// </summary>
-        public string GetControlsPrefix(string coltrolName)
+        public string GetControlsPrefix(string controlName)
         {
             string result = string.Empty;
-            switch (coltrolName)
+            switch (controlName)
             {
                 case "TextBox":
                     result = "txt";
@@ -2298,19 +2292,19 @@ namespace RALLANOR.CodePlus
         public string GenPresDataAccessPage(CheckedListBox list, string modelClassName)
         {
             string result = string.Empty;
-            // This is simply "50%", each of the two cells per row.
-            string tableWidth = System.Convert.ToInt32(50).ToString() + "%";
+            // Each of the two cells per row takes half the width.
+            string tableWidth = "50%";
             int pos = 1;
             result = TableCreate(TableElement.TableBegin, string.Empty, string.Empty, "#1E3C7B", string.Empty, "98%", string.Empty);
             result += TableCreate(TableElement.TrBegin);
             // The title cell spans both columns ("2"), and the next row is a thin spacer of the
             // same span.
-            result += TableCreate(TableElement.TdBegin, "#1E3C7B", string.Empty, string.Empty, string.Empty, string.Empty, "35", 2.ToString());
+            result += TableCreate(TableElement.TdBegin, "#1E3C7B", string.Empty, string.Empty, string.Empty, string.Empty, "35", "2");
             result += modelClassName + "的数据显示与处理片断";
             result += TableCreate(TableElement.TdEnd);
             result += TableCreate(TableElement.TrEnd);
             result += TableCreate(TableElement.TrBegin);
-            result += TableCreate(TableElement.TdBegin, "#517DBF", string.Empty, string.Empty, string.Empty, string.Empty, "8", 2.ToString());
+            result += TableCreate(TableElement.TdBegin, "#517DBF", string.Empty, string.Empty, string.Empty, string.Empty, "8", "2");
             result += TableCreate(TableElement.TdEnd);
             result += TableCreate(TableElement.TrEnd);
             for (int i = 0; i < list.Items.Count; i++)
@@ -2343,7 +2337,7 @@ namespace RALLANOR.CodePlus
                             }
                             result += TableCreate(TableElement.TrEnd);
                             result += TableCreate(TableElement.TrBegin);
-                            result += TableCreate(TableElement.TdBegin, "#EBF0F9", string.Empty, string.Empty, "DataTableTd", tableWidth, string.Empty, 2.ToString());
+                            result += TableCreate(TableElement.TdBegin, "#EBF0F9", string.Empty, string.Empty, "DataTableTd", tableWidth, string.Empty, "2");
                             // When CHName is empty, the column name is used as the caption.
                             result += (col.CHName == string.Empty ? col.Name : col.CHName) + "：";
                             result += "<br>";
@@ -2381,7 +2375,7 @@ namespace RALLANOR.CodePlus
                             }
                             result += TableCreate(TableElement.TrEnd);
                             result += TableCreate(TableElement.TrBegin);
-                            result += TableCreate(TableElement.TdBegin, "#EBF0F9", string.Empty, string.Empty, "DataTableTd", tableWidth, string.Empty, 2.ToString());
+                            result += TableCreate(TableElement.TdBegin, "#EBF0F9", string.Empty, string.Empty, "DataTableTd", tableWidth, string.Empty, "2");
                             result += (col.CHName == string.Empty ? col.Name : col.CHName) + "：";
                             result += "<br>";
                             result += "<asp:TextBox id=txt" + this.MakeProperProperty(col.Name, PropertyType.属性) + " TextMode=MultiLine runat=server Width=550px Height=192px></asp:TextBox><asp:Label id=lbl" + this.MakeProperProperty(col.Name, PropertyType.属性) + " runat=server Visible=False></asp:Label>";

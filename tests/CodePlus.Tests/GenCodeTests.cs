@@ -65,7 +65,7 @@ namespace CodePlus.Tests
             Assert.Contains("Database data = new Database();", create);
             Assert.Contains("data.MakeInParam(\"@Memo\",System.Data.SqlDbType.Text,0,memo)", create);
             Assert.Contains("public SqlDataReader SelectById(Int32 id)", gen.GenClassMethodSelect(list, "T", "TDal", "", 1, false));
-            Assert.Equal("//SelectToDataSet方法只在Database.cs为V2.0中受支持。", gen.GenClassMethodSelectIoDataSet(list, "T", "TDal", "", 1, false).Trim());
+            Assert.Equal("//SelectToDataSet方法只在Database.cs为V2.0中受支持。", gen.GenClassMethodSelectToDataSet(list, "T", "TDal", "", 1, false).Trim());
             Assert.Contains("this.m_Price = System.Decimal.Parse(reader[\"Price\"].ToString());", gen.GenClassMethodInit(list, "T", "TDal", "", "My.Model.TInfo", 1, false));
         }
 
@@ -104,8 +104,8 @@ namespace CodePlus.Tests
             Assert.Contains("Database.MakeInParam(\"@user_name\",System.Data.SqlDbType.VarChar,50,tInfo.UserName)", create);
             Assert.DoesNotContain("ParamsCache", create);
             Assert.Contains("public bool Update(My.Model.TInfo tInfo)", gen.GenClassMethodModify(list, "T", "TDal", "", "My.Model.TInfo", 2, false));
-            Assert.Contains("Database.RunProc(\"T_SelectInfoById\",prams,out ds);", gen.GenClassMethodSelectIoDataSet(list, "T", "TDal", "", 2, false));
-            Assert.Contains("Database.RunProc(\"T_SelectXMLInfoById\",prams,out xmlReader);", gen.GenClassMethodSelectIoXmlReader(list, "T", "TDal", "", 2, false));
+            Assert.Contains("Database.RunProc(\"T_SelectInfoById\",prams,out ds);", gen.GenClassMethodSelectToDataSet(list, "T", "TDal", "", 2, false));
+            Assert.Contains("Database.RunProc(\"T_SelectXMLInfoById\",prams,out xmlReader);", gen.GenClassMethodSelectToXmlReader(list, "T", "TDal", "", 2, false));
             Assert.Contains("tInfo.UserName = reader[\"user_name\"].ToString();", gen.GenClassMethodSelectToArrayList(list, "T", "TDal", "", "My.Model.TInfo", 2, false));
             Assert.Contains("Database.RunProc(\"T_CheckExistOfId\",prams,out reval);", gen.GenClassMethodIsExist(list, "T", "TDal", "", 2, false));
         }
