@@ -83,7 +83,7 @@ ORDER BY dbo.syscolumns.colid";
 
 			while(reader.Read())
 			{
-                if (isView && hasAddTheColumn(allColumns,reader["name"].ToString()))
+                if (isView && HasAddedColumn(allColumns,reader["name"].ToString()))
                 {
                     continue;
                 }
@@ -121,14 +121,14 @@ ORDER BY dbo.syscolumns.colid";
 			    return list;
 		}
 
-        private bool hasAddTheColumn(string allcolumns, string current)
+        private bool HasAddedColumn(string allcolumns, string current)
         {
             bool result = false;
 
             string[] arr = allcolumns.Split('.');
-            foreach (string i in arr)
+            foreach (string column in arr)
             {
-                if (i.ToLower().Trim() == current.ToLower().Trim())
+                if (column.ToLower().Trim() == current.ToLower().Trim())
                 {
                     result = true;
                     break;
@@ -152,7 +152,7 @@ ORDER BY dbo.syscolumns.colid";
             bool result = false;
             if (dataReader.Read())
             {
-                result = dataReader["xtype"].ToString().ToLower().Trim() == "v" ? true : false;
+                result = dataReader["xtype"].ToString().ToLower().Trim() == "v";
             }
 
             dataReader.Close();
@@ -226,16 +226,16 @@ ORDER BY dbo.syscolumns.colid";
         private bool AnalyseSqlColumns(string viewSql,string viewColumn,out string sourceTable,out string sourceColumn)
         {
             viewSql = viewSql.Replace("\r\n", string.Empty);
-            string sbJudgeStr = "FROM";
-            string matchStr = viewSql.Substring(0, viewSql.IndexOf(sbJudgeStr, StringComparison.OrdinalIgnoreCase));
-            sbJudgeStr = "SELECT";
-            matchStr = matchStr.Substring(matchStr.IndexOf(sbJudgeStr, StringComparison.OrdinalIgnoreCase));
+            string keyword = "FROM";
+            string matchStr = viewSql.Substring(0, viewSql.IndexOf(keyword, StringComparison.OrdinalIgnoreCase));
+            keyword = "SELECT";
+            matchStr = matchStr.Substring(matchStr.IndexOf(keyword, StringComparison.OrdinalIgnoreCase));
             string[] allcolumns = matchStr.Split(',');
-            foreach (string i in allcolumns)
+            foreach (string column in allcolumns)
             {
-                if (System.Text.RegularExpressions.Regex.IsMatch(i, @"\b" + System.Text.RegularExpressions.Regex.Escape(viewColumn) + @"\b"))
+                if (System.Text.RegularExpressions.Regex.IsMatch(column, @"\b" + System.Text.RegularExpressions.Regex.Escape(viewColumn) + @"\b"))
                 {
-                    matchStr = i;
+                    matchStr = column;
                     break;
                 }
             }
@@ -252,8 +252,8 @@ ORDER BY dbo.syscolumns.colid";
                 sourceTable = arr[1];
                 if (arr[2].IndexOf(" AS ", StringComparison.OrdinalIgnoreCase) != -1)
                 {
-                    sbJudgeStr = " AS ";
-                    sourceColumn = arr[2].Remove(arr[2].IndexOf(sbJudgeStr, StringComparison.OrdinalIgnoreCase), arr[2].Length - arr[2].IndexOf(sbJudgeStr, StringComparison.OrdinalIgnoreCase));
+                    keyword = " AS ";
+                    sourceColumn = arr[2].Remove(arr[2].IndexOf(keyword, StringComparison.OrdinalIgnoreCase), arr[2].Length - arr[2].IndexOf(keyword, StringComparison.OrdinalIgnoreCase));
                 }
                 else
                 {

@@ -29,12 +29,12 @@ namespace RALLANOR.CodePlus
                 if (tempArray.Length == 2)
                 {
                     ieProxy.Server = tempArray[0];
-                    ieProxy.port = int.Parse(tempArray[1]);
+                    ieProxy.Port = int.Parse(tempArray[1]);
                 }
                 else
                 {
                     ieProxy.Server = string.Empty;
-                    ieProxy.port = 0;
+                    ieProxy.Port = 0;
                 }
                 key.Close();
 
@@ -51,7 +51,7 @@ namespace RALLANOR.CodePlus
         {
             public bool Enable;
             public string Server;
-            public int port;
+            public int Port;
         }
 
         #endregion
@@ -114,14 +114,14 @@ namespace RALLANOR.CodePlus
 
         public static void AppConfigSet(string key, string newValue)
         {
-            string xmlPath1 = "//add[@key='" + key + "']";
+            string xmlPath = "//add[@key='" + key + "']";
 
             XmlDocument myXmlDoc;
             XmlNode xnode;
             myXmlDoc = new XmlDocument();
 
             myXmlDoc.Load(Application.StartupPath + "\\CodePlus.exe.config");
-            xnode = myXmlDoc.SelectSingleNode(xmlPath1);
+            xnode = myXmlDoc.SelectSingleNode(xmlPath);
             xnode.Attributes["value"].Value = newValue;
             myXmlDoc.Save(Application.StartupPath + "\\CodePlus.exe.config");
         }
@@ -130,12 +130,12 @@ namespace RALLANOR.CodePlus
         {
             try
             {
-                string xmlPath1 = "//add[@key='" + key + "']";
+                string xmlPath = "//add[@key='" + key + "']";
                 XmlDocument myXmlDoc;
                 XmlNode xnode;
                 myXmlDoc = new XmlDocument();
                 myXmlDoc.Load(Application.StartupPath + "\\CodePlus.exe.config");
-                xnode = myXmlDoc.SelectSingleNode(xmlPath1);
+                xnode = myXmlDoc.SelectSingleNode(xmlPath);
                 return xnode.Attributes["value"].Value;
             }
             catch
@@ -171,8 +171,7 @@ namespace RALLANOR.CodePlus
             byte[] inputByteArray = new byte[pToDecrypt.Length / 2];
             for (int x = 0; x < pToDecrypt.Length / 2; x++)
             {
-                int i = (Convert.ToInt32(pToDecrypt.Substring(x * 2, 2), 16));
-                inputByteArray[x] = (byte)i;
+                inputByteArray[x] = Convert.ToByte(pToDecrypt.Substring(x * 2, 2), 16);
             }
 
             des.Key = Encoding.ASCII.GetBytes(sKey);

@@ -24,7 +24,7 @@ namespace RALLANOR.CodePlus
 		private System.Windows.Forms.Button btnSetProxy;
 		public Default frmMain;
 		private System.Windows.Forms.Label lblCproxyAddr;
-		private System.Windows.Forms.GroupBox gbpMsSqlServerSettings;
+		private System.Windows.Forms.GroupBox gpbMsSqlServerSettings;
 		private System.Windows.Forms.RadioButton rdoSqlLocal;
 		private System.Windows.Forms.RadioButton rdoDBCustom;
 		private System.Windows.Forms.Label lblSQLAddr;
@@ -82,7 +82,7 @@ namespace RALLANOR.CodePlus
 			this.chkEnableProxy = new System.Windows.Forms.CheckBox();
 			this.btnSetProxy = new System.Windows.Forms.Button();
 			this.btnClose = new System.Windows.Forms.Button();
-			this.gbpMsSqlServerSettings = new System.Windows.Forms.GroupBox();
+			this.gpbMsSqlServerSettings = new System.Windows.Forms.GroupBox();
 			this.btnTestDbConnect = new System.Windows.Forms.Button();
 			this.txtDBUser = new System.Windows.Forms.TextBox();
 			this.lblSQLAddr = new System.Windows.Forms.Label();
@@ -93,7 +93,7 @@ namespace RALLANOR.CodePlus
 			this.label2 = new System.Windows.Forms.Label();
 			this.gpbServicesSettings.SuspendLayout();
 			this.gpbProxySettings.SuspendLayout();
-			this.gbpMsSqlServerSettings.SuspendLayout();
+			this.gpbMsSqlServerSettings.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// gpbServicesSettings
@@ -239,9 +239,9 @@ namespace RALLANOR.CodePlus
 			this.btnClose.Text = "退出(&C)";
 			this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
 			// 
-			// gbpMsSqlServerSettings
+			// gpbMsSqlServerSettings
 			// 
-			this.gbpMsSqlServerSettings.Controls.AddRange(new System.Windows.Forms.Control[] {
+			this.gpbMsSqlServerSettings.Controls.AddRange(new System.Windows.Forms.Control[] {
 																								 this.btnTestDbConnect,
 																								 this.txtDBUser,
 																								 this.lblSQLAddr,
@@ -250,12 +250,12 @@ namespace RALLANOR.CodePlus
 																								 this.txtDBIP,
 																								 this.txtDBPWD,
 																								 this.label2});
-			this.gbpMsSqlServerSettings.Location = new System.Drawing.Point(8, 80);
-			this.gbpMsSqlServerSettings.Name = "gbpMsSqlServerSettings";
-			this.gbpMsSqlServerSettings.Size = new System.Drawing.Size(488, 104);
-			this.gbpMsSqlServerSettings.TabIndex = 8;
-			this.gbpMsSqlServerSettings.TabStop = false;
-			this.gbpMsSqlServerSettings.Text = "MSSQL SERVER 地址设置";
+			this.gpbMsSqlServerSettings.Location = new System.Drawing.Point(8, 80);
+			this.gpbMsSqlServerSettings.Name = "gpbMsSqlServerSettings";
+			this.gpbMsSqlServerSettings.Size = new System.Drawing.Size(488, 104);
+			this.gpbMsSqlServerSettings.TabIndex = 8;
+			this.gpbMsSqlServerSettings.TabStop = false;
+			this.gpbMsSqlServerSettings.Text = "MSSQL SERVER 地址设置";
 			// 
 			// btnTestDbConnect
 			// 
@@ -331,7 +331,7 @@ namespace RALLANOR.CodePlus
 			this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
 			this.ClientSize = new System.Drawing.Size(506, 367);
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
-																		  this.gbpMsSqlServerSettings,
+																		  this.gpbMsSqlServerSettings,
 																		  this.btnClose,
 																		  this.gpbProxySettings,
 																		  this.gpbServicesSettings,
@@ -344,7 +344,7 @@ namespace RALLANOR.CodePlus
 			this.Load += new System.EventHandler(this.Settings_Load);
 			this.gpbServicesSettings.ResumeLayout(false);
 			this.gpbProxySettings.ResumeLayout(false);
-			this.gbpMsSqlServerSettings.ResumeLayout(false);
+			this.gpbMsSqlServerSettings.ResumeLayout(false);
 			this.ResumeLayout(false);
 
 		}

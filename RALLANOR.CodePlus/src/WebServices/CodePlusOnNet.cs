@@ -27,7 +27,7 @@ namespace RALLANOR.CodePlus.WebServices {
             string internetUri = "www.snippetshare.example";
             string proxy = string.Empty;
             int proxyPort = 80;
-            bool enalbeProxy = false;
+            bool enableProxy = false;
             bool sameAsIESetting = true;
 
             if (!File.Exists(Application.StartupPath + @"\CodePlus.exe.config"))
@@ -39,12 +39,9 @@ namespace RALLANOR.CodePlus.WebServices {
                 internetUri = GlobalSetting.AppConfigGet("InternetServicesUri");
 
                 proxy = GlobalSetting.AppConfigGet("Proxy");
-                string p = GlobalSetting.AppConfigGet("ProxyPort");
-                int.TryParse(p, out proxyPort);
-                string tempBool = GlobalSetting.AppConfigGet("EnableCustomProxy");
-                enalbeProxy = tempBool == "true" ? true : false;
-                tempBool = GlobalSetting.AppConfigGet("SameAsInternetSettings");
-                sameAsIESetting = tempBool == "true" ? true : false;
+                int.TryParse(GlobalSetting.AppConfigGet("ProxyPort"), out proxyPort);
+                enableProxy = GlobalSetting.AppConfigGet("EnableCustomProxy") == "true";
+                sameAsIESetting = GlobalSetting.AppConfigGet("SameAsInternetSettings") == "true";
             }
             catch { }
 
@@ -55,11 +52,11 @@ namespace RALLANOR.CodePlus.WebServices {
                 GlobalSetting.IEProxy iEProxy = GlobalSetting.IEProxySetting;
                 if (iEProxy.Enable)
                 {
-                    base.Proxy = new System.Net.WebProxy(iEProxy.Server, iEProxy.port);
+                    base.Proxy = new System.Net.WebProxy(iEProxy.Server, iEProxy.Port);
                     return;
                 }
             }
-            else if (enalbeProxy)
+            else if (enableProxy)
             {
                 base.Proxy = new System.Net.WebProxy(proxy, proxyPort);
             }
