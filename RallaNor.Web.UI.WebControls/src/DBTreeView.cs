@@ -218,13 +218,7 @@ namespace RallaNor.Web.UI.WebControls
 				if( fatherCode != String.Empty )
 				{
 					rowFilter= "len(";
-					int currCodelen=0;
-
-					currCodelen+=fatherCode.Length;
-					currCodelen+=CodeLength;
-
-
-					rowFilter+=CodeMember	+")=" + currCodelen+ " and " + CodeMember + " like '"+ fatherCode + "%'" ;
+					rowFilter+=CodeMember	+")=" + (fatherCode.Length+CodeLength)+ " and " + CodeMember + " like '"+ fatherCode + "%'" ;
 				}
 				else
 				{
@@ -275,11 +269,8 @@ namespace RallaNor.Web.UI.WebControls
 							this.useDBCheckBoxSet ? 
 								//C# replace the vbscript iif function.
 								(this.dataSource[i][nodeCheckBoxMember].ToString()=="1"||this.dataSource[i][nodeCheckBoxMember].ToString()=="True")
-								?true:false
-							: this.showNodeCheckBox,(((this.showNodeCheckBox||this.useDBCheckBoxSet) && this.hasCheckBoxHasCheckedMember) ? 
-							(this.dataSource[i][this.checkBoxHasCheckedMember].ToString()=="1"||this.dataSource[i][this.checkBoxHasCheckedMember].ToString()=="True") 
-							?1:0 
-							: 0)!=0));
+							: this.showNodeCheckBox,(this.showNodeCheckBox||this.useDBCheckBoxSet) && this.hasCheckBoxHasCheckedMember &&
+							(this.dataSource[i][this.checkBoxHasCheckedMember].ToString()=="1"||this.dataSource[i][this.checkBoxHasCheckedMember].ToString()=="True")));
 					}
 					return nodeCollection;
 				}
@@ -389,7 +380,7 @@ namespace RallaNor.Web.UI.WebControls
 		
 		private string GetTreeRoot() 
 		{
-			string node = String.Empty, root = String.Empty;
+			string root = String.Empty;
 			//get length of seg. and all data,find out which string is the minial value.
 			this.dataSource.RowFilter =String.Empty;
 			for (int i = 0; i < this.dataSource.Count; i++) 

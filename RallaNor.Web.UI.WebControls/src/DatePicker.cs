@@ -65,7 +65,6 @@ namespace RallaNor.Web.UI.WebControls
 				{
 					// Parses Text with the current culture; an empty or unparsable Text makes the
 					// getter throw.
-					DateTime tmpDateTime = DateTime.Parse(this.Text);
 					return DateTime.Parse(this.Text);
 				}
 				catch(Exception e)
