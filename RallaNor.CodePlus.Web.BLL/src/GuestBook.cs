@@ -22,16 +22,16 @@ namespace RallaNor.CodePlus.Web.BLL
 		public ArrayList GetMostNewList()
 		{
 			ArrayList list = null;
-			RallaNor.CodePlus.Web.DAL.GuestBook bll=new RallaNor.CodePlus.Web.DAL.GuestBook();
-			bll.SelectMostNew(out list);
+			RallaNor.CodePlus.Web.DAL.GuestBook dal=new RallaNor.CodePlus.Web.DAL.GuestBook();
+			dal.SelectMostNew(out list);
 			return list;
 		}
 
 		public ArrayList GetTypedGuestBook()
 		{
 			ArrayList list = null;
-			RallaNor.CodePlus.Web.DAL.GuestBook bll=new RallaNor.CodePlus.Web.DAL.GuestBook();
-			bll.Select(typeId,out list);
+			RallaNor.CodePlus.Web.DAL.GuestBook dal=new RallaNor.CodePlus.Web.DAL.GuestBook();
+			dal.Select(typeId,out list);
 			return list;
 		}
 				
@@ -45,15 +45,15 @@ namespace RallaNor.CodePlus.Web.BLL
 			{
 				return false;
 			}
-			RallaNor.CodePlus.Web.DAL.GuestBook bll=new RallaNor.CodePlus.Web.DAL.GuestBook();
-            return bll.Create(nickName,title,content,ip,typeId);
+			RallaNor.CodePlus.Web.DAL.GuestBook dal=new RallaNor.CodePlus.Web.DAL.GuestBook();
+            return dal.Create(nickName,title,content,ip,typeId);
 		}
 
 		//成功删除返回true
 		public bool DeleteGuestBookInfo(int id)
 		{
-			RallaNor.CodePlus.Web.DAL.GuestBook bll=new RallaNor.CodePlus.Web.DAL.GuestBook();
-			return bll.Delete(id);
+			RallaNor.CodePlus.Web.DAL.GuestBook dal=new RallaNor.CodePlus.Web.DAL.GuestBook();
+			return dal.Delete(id);
 		}
 
 		/// <summary>
@@ -62,14 +62,13 @@ namespace RallaNor.CodePlus.Web.BLL
 		/// </summary>
 		public bool Reply(int id,string replyContent,string reUser)
 		{
-			RallaNor.CodePlus.Web.Model.GuestBookInfo model=new RallaNor.CodePlus.Web.Model.GuestBookInfo();
-			RallaNor.CodePlus.Web.DAL.GuestBook bll=new RallaNor.CodePlus.Web.DAL.GuestBook();
-			// Init replaces the model created above through its out parameter.
-			bll.Init(id,out model);
+			RallaNor.CodePlus.Web.Model.GuestBookInfo model;
+			RallaNor.CodePlus.Web.DAL.GuestBook dal=new RallaNor.CodePlus.Web.DAL.GuestBook();
+			dal.Init(id,out model);
 			model.Reply=replyContent;
 			model.ReUser=reUser;
 			model.ReDate=DateTime.Today;
-			return bll.Update(model);
+			return dal.Update(model);
 		}
 
 	}

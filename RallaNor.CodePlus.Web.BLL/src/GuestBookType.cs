@@ -14,17 +14,17 @@ namespace RallaNor.CodePlus.Web.BLL
 		/// </summary>
 		public SqlDataReader GetActiveType()
 		{
-			RallaNor.CodePlus.Web.DAL.GuestBookType bll =new RallaNor.CodePlus.Web.DAL.GuestBookType();
+			RallaNor.CodePlus.Web.DAL.GuestBookType dal =new RallaNor.CodePlus.Web.DAL.GuestBookType();
 			SqlDataReader reader=null;
-			bll.SelectActiveType(out reader);
+			dal.SelectActiveType(out reader);
 			return reader;
 		}
 
 		public SqlDataReader GetAllType()
 		{
-			RallaNor.CodePlus.Web.DAL.GuestBookType bll =new RallaNor.CodePlus.Web.DAL.GuestBookType();
+			RallaNor.CodePlus.Web.DAL.GuestBookType dal =new RallaNor.CodePlus.Web.DAL.GuestBookType();
 			SqlDataReader reader=null;
-			bll.SelectAllType(out reader);
+			dal.SelectAllType(out reader);
 			return reader;
 		}
 
@@ -34,12 +34,12 @@ namespace RallaNor.CodePlus.Web.BLL
 		/// </summary>
 		public bool CreateType(string typeName,bool active)
 		{
-			RallaNor.CodePlus.Web.DAL.GuestBookType bll =new RallaNor.CodePlus.Web.DAL.GuestBookType();
-			if(typeName==string.Empty || bll.IsExist(typeName))
+			RallaNor.CodePlus.Web.DAL.GuestBookType dal =new RallaNor.CodePlus.Web.DAL.GuestBookType();
+			if(typeName==string.Empty || dal.IsExist(typeName))
 			{
 				return false;
 			}
-			return bll.Create(typeName,active);
+			return dal.Create(typeName,active);
 		}
 
 		/// <summary>
@@ -47,14 +47,13 @@ namespace RallaNor.CodePlus.Web.BLL
 		/// </summary>
 		public bool ChangeActivity(int id)
 		{
-			RallaNor.CodePlus.Web.Model.GuestBookTypeInfo model = new RallaNor.CodePlus.Web.Model.GuestBookTypeInfo();
-			RallaNor.CodePlus.Web.DAL.GuestBookType bll=new RallaNor.CodePlus.Web.DAL.GuestBookType();
-			// Init replaces the model created above through its out parameter; an id with no row
-			// changes nothing.
-			if(!bll.Init(id,out model))
+			RallaNor.CodePlus.Web.Model.GuestBookTypeInfo model;
+			RallaNor.CodePlus.Web.DAL.GuestBookType dal=new RallaNor.CodePlus.Web.DAL.GuestBookType();
+			// An id with no row changes nothing.
+			if(!dal.Init(id,out model))
 				return false;
 			model.Active=!model.Active;
-			return bll.Update(model);
+			return dal.Update(model);
 		}
 
 		/// <summary>
@@ -62,25 +61,25 @@ namespace RallaNor.CodePlus.Web.BLL
 		/// </summary>
 		public bool ModifyTypeName(int id,string typeName)
 		{
-			RallaNor.CodePlus.Web.Model.GuestBookTypeInfo model = new RallaNor.CodePlus.Web.Model.GuestBookTypeInfo();
-			RallaNor.CodePlus.Web.DAL.GuestBookType bll=new RallaNor.CodePlus.Web.DAL.GuestBookType();
-			if(!bll.Init(id,out model))
+			RallaNor.CodePlus.Web.Model.GuestBookTypeInfo model;
+			RallaNor.CodePlus.Web.DAL.GuestBookType dal=new RallaNor.CodePlus.Web.DAL.GuestBookType();
+			if(!dal.Init(id,out model))
 				return false;
 			model.Name=typeName;
-			return bll.Update(model);
+			return dal.Update(model);
 		}
 
 		public bool DeleteType(int id)
 		{
-			RallaNor.CodePlus.Web.DAL.GuestBookType bll=new RallaNor.CodePlus.Web.DAL.GuestBookType();
-			return bll.Delete(id);
+			RallaNor.CodePlus.Web.DAL.GuestBookType dal=new RallaNor.CodePlus.Web.DAL.GuestBookType();
+			return dal.Delete(id);
 		}
 
 		public GuestBookTypeInfo GetGuestBookTypeInfo(int id)
 		{
-			RallaNor.CodePlus.Web.Model.GuestBookTypeInfo model = new RallaNor.CodePlus.Web.Model.GuestBookTypeInfo();
-			RallaNor.CodePlus.Web.DAL.GuestBookType bll=new RallaNor.CodePlus.Web.DAL.GuestBookType();
-			bll.Init(id,out model);
+			RallaNor.CodePlus.Web.Model.GuestBookTypeInfo model;
+			RallaNor.CodePlus.Web.DAL.GuestBookType dal=new RallaNor.CodePlus.Web.DAL.GuestBookType();
+			dal.Init(id,out model);
 			return model;
 		}
 
